@@ -1,4 +1,3 @@
-using DeviceManagement;
 
 namespace DongleParameter
 {

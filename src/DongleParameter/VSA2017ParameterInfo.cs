@@ -1,5 +1,3 @@
-using DeviceManagement;
-using SpectrumAnalyzer.CustomizeButtons;
 using System;
 
 namespace DongleParameter

@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
 using System.IO.Ports;
-using System.Text;
 using System.Threading;
-using System.Timers;
 using System.Windows.Forms;
 
+using Common;
 using DeviceManagement;
+using ChannelPower = SpectrumAnalyzer.ChannelPower;
+using LimitLine = SpectrumAnalyzer.LimitLine;
 using Protocol;
 using SpectrumAnalyzer;
-using System.Management;
 
 namespace TSA
 {
@@ -312,7 +311,6 @@ namespace TSA
             bPointsChanged = true;   
         }
 
-        private delegate void RecInvoke();
 
         /// <summary>
         /// This is the function to start a record thread
@@ -582,7 +580,14 @@ namespace TSA
 
             // Raises the event for every single byte, so the packet capture sees each one as it
             // comes in.
-            serialPort.ReceivedBytesThreshold = 1;
+            try
+            {
+                serialPort.ReceivedBytesThreshold = 1;
+            }
+            catch (NotImplementedException)
+            {
+                // A runtime without this setting keeps its default, which is also one byte.
+            }
 
             serialPort.ReadTimeout = 1000;
 
@@ -1110,7 +1115,6 @@ namespace TSA
         }
 
 
-        delegate void UpdateFormInvoke(string _ResultString, int _InvokeCode, object _otherParameter);
 
         /// <summary>
         /// This is the function to analyze the InvokeCode to make sure want to update what kind of the Panel.

@@ -4,28 +4,12 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 
-using CommandHeaderLibrary;
 using Common;
-using DeviceIO;
 using DongleParameter;
-using ExtendMethod;
-using ExtendMethod.FormClassMethod;
-using FactoryCalibration;
 using CustomizeButtons;
 using Unit;
-using MeasurementFunction.InputSignalLevel;
-using OutputSignal;
 using SpectrumAnalyzer;
 using SystemFolder;
-using DataDecryption;
-using SweepTimeFunction;
-using Trigger;
-using AmplitudePreAmplifierFunction;
-using ZeroSpanFunction;
-using Marker;
-using VerticalScrollFunction;
-using MemoryFunction;
-using AlgorithmOperation;
 using ScreenCapture;
 
 namespace TSA

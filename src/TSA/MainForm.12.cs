@@ -1,20 +1,7 @@
-using CalibrationFile;
 using CustomizeButtons;
 using Common;
 using DeviceManagement;
-using DSP;
-using DongleParameter;
-using GlobalSettingsFile;
-using nDevComponents = DevComponents;
-using Protocol;
-using SecondFunctionPanelEvent;
-using SpectrumAnalyzer;
-using SystemFolder;
 using System;
-using System.Drawing;
-using System.IO.Ports;
-using System.Media;
-using System.Numerics;
 using System.Windows.Forms;
 
 namespace TSA

@@ -1,22 +1,8 @@
 using System;
-using System.Windows.Forms;
-using System.Management;
-using Mois.IO;
-using DongleParameter;
-using SpectrumAnalyzer;
 using SpectrumAnalyzer.ReferenceLine;
-using SpectrumAnalyzer.Marker;
-using SpectrumAnalyzer.LimitLine;
 using SpectrumAnalyzer.ChannelPower;
 using SpectrumAnalyzer.OccupiedBandwidth;
-using SpectrumAnalyzer.Density;
-using SpectrumAnalyzer.Sag;
-using SpectrumAnalyzer.FrequencyHop;
-using SpectrumAnalyzer.SpecialChart;
-using SpectrumAnalyzer.Chart;
-using Unit;
-using Constant;
-using CustomizeButtons;
+using Common;
 namespace TSA
 {
     public partial class MainForm : System.Windows.Forms.Form

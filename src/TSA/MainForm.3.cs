@@ -1,9 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO.Ports;
 using System.Drawing;
+using Common;
 
 namespace TSA
 {

@@ -1,12 +1,12 @@
 using System;
 using System.Windows.Forms;
 
-using PowerMeter;
 using SpectrumAnalyzer;
 using Unit;
+using ChannelPower = SpectrumAnalyzer.ChannelPower;
+using OccupiedBandwidth = SpectrumAnalyzer.OccupiedBandwidth;
 using DongleParameter;
 using CustomizeButtons;
-using LogEvents;
 
 namespace TSA
 {

@@ -1,20 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using System.Management;
 
 using System.Threading;
 
-using System.Diagnostics;
-using System.Security.Permissions;
 
-using System.Windows;
 
-using static System.Convert;
-using static System.Math;
 
 namespace TSA
 {

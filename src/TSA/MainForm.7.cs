@@ -1,83 +1,14 @@
 namespace TSA
 {
     using System;
-    using System.Diagnostics;
     using System.Windows.Forms;
-    using System.Drawing;
-    using System.Threading;
-    using System.Timers;
-    using System.Management;
     using System.Collections.Generic;
     using System.Linq;
+    using Common;
 
     
     public partial class MainForm : System.Windows.Forms.Form
     {
-        private System.Threading.Thread TSA2012ReceivingDataThread;
-        private TSA.DongleParameter.TSADongleInfo curTSADongle;
-        private Panel pnlMessageDisplay;
-        private AxTeeChart.AxTChart tchSpectralAnalysis;
-        private AxTeeChart.AxTChart tchWaterfallSpectralAnalysis;
-        private AxTeeChart.AxTChart tchIQRawData;
-        private AxTeeChart.AxTChart tchIQPhaseShift;
-        private AxTeeChart.AxTChart tchEVM;
-        private AxTeeChart.AxTChart tchEye;
-        private AxTeeChart.AxTChart tchConstellation;
-        private AxTeeChart.AxTChart tchAnalogDemodulationData;
-        private Label lblMessage;
-        private System.Timers.Timer tmrMessageDisplay;
-        
-
-        private double UnitOffset = 0.0;
-        
-        private bool bSingleScan = false;
-        private bool bPointsChanged = false;
-        private bool bTSA2012ReceivingData = false;
-        private int DataArrayMaxLength = 0;
-        private bool refreshWaterfall = false;
-        
-        
-        private List<UInt64> FrequencyArray = new List<UInt64>();
-        
-        
-
-        private bool[] SpectralAnalysisNormalSeriesActiveFlag = new bool[29];
-
-        #region Left Axis
-
-        private double[] LeftAxisMaxValueOfDigitalDemodulation = new double[5];
-        private double[] LeftAxisIncrementOfDigitalDemodulation = new double[5];
-        private double[] LeftAxisGridPenCountOfDigitalDemodulation = new double[5];
-
-        private double[] BottomAxisMinValueOfDigitalDemodulation = new double[5];
-        private double[] BottomAxisIncrementOfDigitalDemodulation = new double[5];
-        private double[] BottomAxisGridPenCountOfDigitalDemodulation = new double[5];
-
-        private double[] LeftAxisMaxValueOfSpectralAnalysis = new double[1];
-        private double[] LeftAxisIncrementOfSpectralAnalysis = new double[1];
-        private double[] LeftAxisGridPenCountOfSpectralAnalysis = new double[1];
-
-        private double[] LeftAxisMaxValueOfAnalogDemodulation = new double[2];
-        private double[] LeftAxisIncrementOfAnalogDemodulation = new double[2];
-        private double[] LeftAxisGridPenCountOfAnalogDemodulation = new double[2];
-
-        private double[] BottomAxisMinValueOfAnalogDemodulation = new double[2];
-        private double[] BottomAxisIncrementOfAnalogDemodulation = new double[2];
-        private double[] BottomAxisGridPenCountOfAnalogDemodulation = new double[2];
-
-        #endregion
-
-       
-        private string LimitLineFailInfoString = "";
-        /// <summary>
-        /// remote operation
-        /// </summary>
-        private bool bRemote = false;
-        private string CommandString = "";
-        private List<byte> UartTxBuffer = new List<byte>();
-        private double[] dblRawData;
-        private byte ID;
-        private UInt16 SubID;
         /// <summary>
         /// 挶僗僀僢僠傪宍惉偟偨屻偺弶婜壔張棟
         /// </summary>

@@ -1,17 +1,11 @@
 using System;
-using System.Windows;
-using System.Windows.Forms;
-using System.Reflection;
-using System.Drawing.Printing;
 using System.Drawing;
 
-using System.Management;
 // For DLL
 
 using Common;
 using CustomizeButtons;
 using Protocol;
-using TSA.Demodulation;
 
 using DongleParameter;
 using Unit;
@@ -19,19 +13,11 @@ using Unit;
 using DSP;
 
 using SpectrumAnalyzer;
-using SpectrumAnalyzer.ChannelPower.ChannelPowerFunction;
-using SpectrumAnalyzer.Peak.PeakFunction;
-using SpectrumAnalyzer.Trigger.TriggerFunction;
-using SpectrumAnalyzer.OccupiedBandwidth.OccupiedBandwidthFunction;
+using static SpectrumAnalyzer.ChannelPower.ChannelPowerFunction;
 using SpectrumAnalyzer.Marker;
 using SpectrumAnalyzer.Waterfall;
 using SpectrumAnalyzer.Density;
 
-using System.Numerics ;
-using SpectrumAnalyzer.LimitLine.LimitLineFunction;
-using SpectrumAnalyzer.ConnectionTest.ConnectionTestFunction;
-using SpectrumAnalyzer.InternalReference.InternalReferenceFunction;
-using System.Runtime.CompilerServices;
 
 namespace TSA
 {

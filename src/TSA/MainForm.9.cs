@@ -2,26 +2,16 @@ using CustomizeButtons;
 using DongleParameter;
 using SpectrumAnalyzer;
 using SpectrumAnalyzer.ChannelPower;
-using SpectrumAnalyzer.DongleParameter;
 using SpectrumAnalyzer.LimitLine;
 using SpectrumAnalyzer.Marker;
-using SpectrumAnalyzer.Model;
 using SpectrumAnalyzer.ReferenceLine;
-using SpectrumAnalyzer.Span;
-using SpectrumAnalyzer.SyntheticModulationAnalysis;
 using System;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 using TeeChart;
 using System.Collections.Generic;
-using System.Media;
-using System.Drawing.Printing;
 using Common;
-using Peak;
-using SpectrumAnalyzer.SystemFolder;
-using SyntheticModulationAnalysis;
+using SystemFolder;
 using Unit;
-using Alarm;
 using System.Drawing;
 
 namespace TSA

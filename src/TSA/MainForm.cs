@@ -9,23 +9,15 @@ using System.Runtime.InteropServices;
 using System.IO;
 using System.Threading;
 
-using XMLConfigFileHelper;
-using RTCA.AudioAlarms;
 
+using Common;
 using DeviceManagement;
-using TSASystem.TSA2012;
-using TSASystem.TSA2016;
-using TSASystem.SAA2404A;
-using Device.GPS;
 
 using TeeChart;
 
-using SyAutomation;
 
 using System.IO.Ports; // for serial port
-using System.Management; // wmi
 
-using System.Numerics;
 
 
 namespace TSA

@@ -40,7 +40,7 @@ namespace SpectrumAnalyzer.OccupiedBandwidth
         {
             if (_OccupiedBandwidth.Enable)
             {
-                _OccupiedBandwidth.Points = TSA.Return_Point_Amount(_TSADongle);
+                _OccupiedBandwidth.Points = DongleParameter.TSA.Return_Point_Amount(_TSADongle);
 
                 double rbw = 0.0D;
                 double step = 0.0D;

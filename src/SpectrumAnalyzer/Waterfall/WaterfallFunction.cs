@@ -93,7 +93,7 @@ namespace SpectrumAnalyzer.Waterfall
         }
 
         //_pointIndex: 0~_dataArrayLength-1
-        public static void Make_yWaterfall(double _rawData, int _pointIndex, uint _points)
+        public static void Make_yWaterfall(double _rawData, int _pointIndex, long _points)
         {
             if (!CalculatingCutOffLevel)
             {

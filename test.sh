@@ -1,0 +1,6 @@
+#!/usr/bin/env bash
+# Builds everything (program, stand-ins, tests) and runs the tests under Mono inside Xvfb.
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+export ALSA_CONFIG_PATH="$PWD/stubs/alsa-null.conf"
+exec xvfb-run -a -s "-screen 0 1280x800x24" dotnet test tests/TSA.Tests "$@"
