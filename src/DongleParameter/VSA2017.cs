@@ -27,11 +27,11 @@ namespace DongleParameter
             AM,
             FM,
             PM,
+            MSK,
+            GMSK,
             BPSK,
             QPSK,
-            _8PSK,
-            MSK,
-            GMSK
+            _8PSK
         }
 
         /// <summary>
@@ -390,7 +390,7 @@ namespace DongleParameter
             else
             {
                 bool demodulation = para.DemodulationMode != DemodulationModeType.Off;
-                bool digital = para.DemodulationMode >= (byte)DemodulationMode.BPSK;
+                bool digital = para.DemodulationMode >= (byte)DemodulationMode.MSK;
 
                 // Digital demodulation captures the symbols on display, the rest one whole FFT.
                 int samples = FFTCaculationPoints;

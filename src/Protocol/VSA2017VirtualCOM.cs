@@ -46,7 +46,6 @@ namespace Protocol
         public enum ErrorType : ushort
         {
             Everything_OK = 0,
-            Packet_Format_Error,
             Checksum_Error,
             Command_ID_Error,
             Data_Length_Error

@@ -27,8 +27,8 @@
  *         (DemodulationMode after the registers) the samples are the baseband I + jQ of an
  *         AM/FM/PM tone or of random MSK/GMSK/BPSK/QPSK/8PSK symbols (SamplesDividedBySymbol
  *         samples a symbol);
- *       raw level in dB = level in dBm - ptlAttn + 20 (preamplifier, ptlSetAmplitudePin)
- *         + ptlVGCPara + 100.
+ *       the raw level is the level in dBm + 100 dB: the dongle corrects its data for the gain
+ *         it set (attenuator, preamplifier, VGC), so a signal of L dBm reads L + 100 dB.
  *   The test signal is a tone given by TSA_TEST_SIGNAL="<frequency Hz>,<level dBm>" (default
  *   "1000000000,-30") over a noise floor around -90 dBm.
  * It keeps a slave descriptor open itself, so the port survives the program closing and
@@ -56,9 +56,9 @@
 
 /* Protocol.VSA2017VirtualCOM.ErrorType */
 #define OK 0
-#define CHECKSUM_ERROR 2
-#define COMMAND_ID_ERROR 3
-#define DATA_LENGTH_ERROR 4
+#define CHECKSUM_ERROR 1
+#define COMMAND_ID_ERROR 2
+#define DATA_LENGTH_ERROR 3
 
 /* DongleParameter.VSA2017.DemodulationMode */
 enum { DEMOD_NULL, DEMOD_AM, DEMOD_FM, DEMOD_PM, DEMOD_MSK, DEMOD_GMSK, DEMOD_BPSK, DEMOD_QPSK, DEMOD_8PSK };
@@ -68,7 +68,6 @@ enum { DEMOD_NULL, DEMOD_AM, DEMOD_FM, DEMOD_PM, DEMOD_MSK, DEMOD_GMSK, DEMOD_BP
 #define PLL_DATA_MODE 0x0200
 #define FRAME_MIN_MS 50
 #define TIMER_CLOCK 72e6
-#define PREAMP_GAIN_DB 20.0
 #define RAW_LEVEL_OFFSET_DB 100.0
 #define NOISE_DBM -90.0
 #define INTERFACE_PATH "\\\\?\\usb#vid_0483&pid_5740#VS63800001#{86e0d1e0-8089-11d0-9ce4-08003e301f73}"
@@ -92,9 +91,6 @@ static struct
     uint16_t tx_points;
     uint8_t cic_loop;
     uint8_t rbw_index;
-    uint8_t attn;
-    uint8_t preamp;
-    uint8_t vgc;
     uint32_t dds_increment;
     uint8_t demodulation;
     uint16_t samples_per_symbol;
@@ -214,12 +210,6 @@ static uint32_t symbol_of(uint64_t k, uint32_t order)
     return (uint32_t)(x % order);
 }
 
-/* dB from a level in dBm to the raw level the dongle reports */
-static double gain_db(void)
-{
-    return -cfg.attn + (cfg.preamp ? PREAMP_GAIN_DB : 0.0) + cfg.vgc + RAW_LEVEL_OFFSET_DB;
-}
-
 static void append_spectrum(uint8_t *p, uint16_t n)
 {
     double rbw = pll_rbw[cfg.rbw_index < 7 ? cfg.rbw_index : 6];
@@ -228,7 +218,7 @@ static void append_spectrum(uint8_t *p, uint16_t n)
         double f = (double)cfg.frequency + (double)cfg.step * k;
         double x = (f - tone_hz) / (rbw / 2.0);
         double mw = pow(10.0, NOISE_DBM / 10.0) * -log(uniform()) + pow(10.0, (tone_dbm - 3.0103 * x * x) / 10.0);
-        double power = mw * pow(10.0, gain_db() / 10.0);
+        double power = mw * pow(10.0, RAW_LEVEL_OFFSET_DB / 10.0);
         if (power < 1.0)
             power = 1.0;
         if (power > 2147483647.0)
@@ -256,8 +246,8 @@ static double sample_rate(void)
 static void append_iq(uint8_t *p, uint16_t n)
 {
     double fs = sample_rate();
-    double a = pow(10.0, (tone_dbm + gain_db()) / 20.0);
-    double sigma = pow(10.0, (NOISE_DBM + gain_db()) / 20.0) / sqrt(2.0);
+    double a = pow(10.0, (tone_dbm + RAW_LEVEL_OFFSET_DB) / 20.0);
+    double sigma = pow(10.0, (NOISE_DBM + RAW_LEVEL_OFFSET_DB) / 20.0) / sqrt(2.0);
     double fm = 4.0 * fs / n; /* modulating tone: 4 periods a packet */
     uint32_t sps = cfg.samples_per_symbol ? cfg.samples_per_symbol : 8;
     for (uint16_t k = 0; k < n; k++)
@@ -381,9 +371,6 @@ static void handle_packet(const uint8_t *p, size_t n)
         cfg.tx_points = (uint16_t)get_le(p + 36, 2);
         cfg.cic_loop = p[38];
         cfg.rbw_index = p[41];
-        cfg.attn = p[43];
-        cfg.preamp = p[44];
-        cfg.vgc = p[45];
         cfg.dds_increment = (uint32_t)get_le(p + 50, 4);
         cfg.demodulation = p[63];
         cfg.samples_per_symbol = (uint16_t)get_le(p + 64, 2);

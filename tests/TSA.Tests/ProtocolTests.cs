@@ -24,7 +24,9 @@ namespace TSA.Tests
             byte[] tx = new byte[100];
             ushort length = VSA2017VirtualCOM.Make_Command_Packet(Make_VSA2017_Dongle(0x8123), Convert.ToByte(VSA2017VirtualCOM.CommandID.ConfigDongle), 32767, ref tx);
 
-            Assert.Equal(length, tx.Length);
+            // Stop_TSA2015_Dongle passes a 100-byte buffer and sends the first `length` bytes.
+            Assert.True(length <= 100);
+            Assert.Equal(100, tx.Length);
             Assert.Equal((byte)VSA2017VirtualCOM.RegularByte.DLE, tx[0]);
             Assert.Equal((byte)VSA2017VirtualCOM.CommandID.ConfigDongle, tx[1]);
             Assert.Equal(32767, tx[2] + tx[3] * 256);
@@ -47,16 +49,22 @@ namespace TSA.Tests
         }
 
         [Fact]
-        public void VSA2017_CalibrationPacket_CarriesTheTableAsPayload()
+        public void VSA2017_CalibrationPacket_CarriesTheTableFromTheBufferStart()
         {
-            byte[] table = { 1, 2, 3, 4, 5 };
-            byte[] tx = table;
+            // CalibrationFile.VSA2017 leaves the entry count and the 16-bit entries at the start
+            // of txBuffer; the rest of the buffer is not part of the table.
+            byte[] table = { 2, 0, 0x10, 0xFF, 0x20, 0x00 };
+            byte[] tx = new byte[VSA2017VirtualCOM.txBufferMaxSize];
+            table.CopyTo(tx, 0);
+            tx[6] = 0x77;
             ushort length = VSA2017VirtualCOM.Make_Command_Packet(new DongleParameter.TSADongleInfo(), Convert.ToByte(VSA2017VirtualCOM.CommandID.SendCalibrationTable), 32768, ref tx);
 
             Assert.Equal(table.Length + 12, length);
             Assert.Equal((byte)VSA2017VirtualCOM.CommandID.SendCalibrationTable, tx[1]);
             Assert.Equal(32768, tx[2] + tx[3] * 256);
+            Assert.Equal(table.Length, tx[4] + tx[5] * 256);
             Assert.Equal(table, tx.Skip(6).Take(table.Length).ToArray());
+            Assert.Equal((byte)VSA2017VirtualCOM.RegularByte.ETX, tx[length - 1]);
         }
 
         [Fact]
@@ -64,7 +72,7 @@ namespace TSA.Tests
         {
             // Analyse_Ack_Packet returns the 15-bit code, Return_TSA2015_Error_Text casts it.
             Assert.Equal(0, Convert.ToUInt16(VSA2017VirtualCOM.ErrorType.Everything_OK));
-            Assert.Equal("Checksum_Error", ((VSA2017VirtualCOM.ErrorType)2).ToString());
+            Assert.Equal("Checksum_Error", ((VSA2017VirtualCOM.ErrorType)1).ToString());
             Assert.Equal("65535", ((VSA2017VirtualCOM.ErrorType)65535).ToString());
         }
 
@@ -106,14 +114,18 @@ namespace TSA.Tests
         [Fact]
         public void TSA2012Adapter_CalibrationUpload_SendsTheBlockOfItsSubID()
         {
-            List<byte[]> data = new List<byte[]>();
-            for (int i = 0; i <= (int)TSA2012Adapter.ReceiveCalibrationDataCommandSubID.FrequencyOffset; i++)
-                data.Add(new byte[] { (byte)i, 0x20, 0x30 });
+            // CalibrationFile.TSA2012.CalibrationData: one block per sub ID, block 0 the serial number.
+            byte[][] data = new byte[(int)TSA2012Adapter.ReceiveCalibrationDataCommandSubID.FrequencyOffset + 1][];
+            for (int i = 0; i < data.Length; i++)
+                data[i] = new byte[] { (byte)i, 0x20, 0x30 };
+            Assert.Equal(0, (int)TSA2012Adapter.ReceiveCalibrationDataCommandSubID.SerialNumber);
+            Assert.Equal((int)TSA2012Adapter.ReceiveCalibrationDataCommandSubID.FrequencyOffset, (int)TSA2012Adapter.SendCalibrationDataCommandSubID.FrequencyOffset);
 
             List<byte> tx = new List<byte>();
-            TSA2012Adapter.Make_Command_Packet(tx, TSA2012Adapter.CommandID.SendCalibrationData, new object[] { TSA2012Adapter.SendCalibrationDataCommandSubID.AmplitudeCalibrationTable00 + 3, data });
-            Assert.Equal(3, tx[2]);
-            Assert.Equal(data[3], tx.Skip(5).Take(3).ToArray());
+            TSA2012Adapter.Make_Command_Packet(tx, TSA2012Adapter.CommandID.SendCalibrationData, new object[] { TSA2012Adapter.SendCalibrationDataCommandSubID.AmplitudeCalibrationTable03, data });
+            int subID = (int)TSA2012Adapter.SendCalibrationDataCommandSubID.AmplitudeCalibrationTable03;
+            Assert.Equal(subID, tx[2]);
+            Assert.Equal(data[subID], tx.Skip(5).Take(3).ToArray());
 
             // SaveFile, the last sub ID, has no block.
             TSA2012Adapter.Make_Command_Packet(tx, TSA2012Adapter.CommandID.SendCalibrationData, new object[] { (byte)TSA2012Adapter.SendCalibrationDataCommandSubID.SaveFile, data });
@@ -123,7 +135,7 @@ namespace TSA.Tests
         [Fact]
         public void TSA2012Adapter_CompareCalibrationData_MatchesTheBlockOfTheReplySubID()
         {
-            List<byte[]> data = new List<byte[]> { new byte[] { 1, 2 }, new byte[] { 7, 8, 9 } };
+            byte[][] data = { new byte[] { 1, 2 }, new byte[] { 7, 8, 9 } };
             List<byte> rx = new List<byte> { TSA2012Adapter.PacketHeader, (byte)TSA2012Adapter.CommandID.CalibrationData, 1, 3, 0, 7, 8, 9, 0 };
 
             Assert.True(TSA2012Adapter.Compare_Calibration_Data(rx, data));
