@@ -154,7 +154,6 @@ namespace DongleParameter
         /// </summary>
         public static readonly byte[] XTALDividerValue = { 1, 8 };
 
-        private const ushort RunBit = 0x8000;
         private const ushort DetectorMask = 0x7000;
         private const int DetectorShift = 12;
         private const ushort TriggerBit = 0x0800;
@@ -415,7 +414,8 @@ namespace DongleParameter
         }
 
         /// <summary>
-        /// RBW of an FFT window: its equivalent noise bandwidth in bins times the bin width.
+        /// RBW of an FFT window in whole Hz: its equivalent noise bandwidth in bins times the bin
+        /// width.
         /// </summary>
         private static double Return_FFT_RBW(double _WindowParameter, double _SampleRate)
         {
@@ -426,7 +426,7 @@ namespace DongleParameter
                 sum += window[i];
                 sumOfSquares += window[i] * window[i];
             }
-            return FFTCaculationPoints * sumOfSquares / (sum * sum) * _SampleRate / FFTCaculationPoints;
+            return Math.Round(FFTCaculationPoints * sumOfSquares / (sum * sum) * _SampleRate / FFTCaculationPoints);
         }
 
         /// <summary>

@@ -432,12 +432,12 @@ namespace TSA
 		private void Close_TSA2015_Receive_Data_Thread(byte _mode)
 		{
 			// The refresh thread is stopped before the capture thread so it is not left waiting on
-			// a frame. Each abort is busy-waited until its ThreadState reports Aborted.
+			// a frame. Each abort is busy-waited until the thread has ended.
 			this.bRefreshChartThread = false;
 			if (this.TSA2017RefreshChartThread != null && this.TSA2017RefreshChartThread.ThreadState != System.Threading.ThreadState.Aborted)
 			{
 				this.TSA2017RefreshChartThread.Abort();
-				while (this.TSA2017RefreshChartThread.ThreadState != System.Threading.ThreadState.Aborted)
+				while ((this.TSA2017RefreshChartThread.ThreadState & (System.Threading.ThreadState.Aborted | System.Threading.ThreadState.Stopped)) == 0)
 				{
 					Common.Function.Delay(1u);
 				}
@@ -446,7 +446,7 @@ namespace TSA
 			if (this.TSA2017CaptureIQThread != null && this.TSA2017CaptureIQThread.ThreadState != System.Threading.ThreadState.Aborted)
 			{
 				this.TSA2017CaptureIQThread.Abort();
-				while (this.TSA2017CaptureIQThread.ThreadState != System.Threading.ThreadState.Aborted)
+				while ((this.TSA2017CaptureIQThread.ThreadState & (System.Threading.ThreadState.Aborted | System.Threading.ThreadState.Stopped)) == 0)
 				{
 					Common.Function.Delay(1u);
 				}

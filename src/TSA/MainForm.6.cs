@@ -508,14 +508,14 @@ namespace TSA
         private void Close_Dongle_Capture_Thread()
         {
             // Clearing the flag ends the loop at its next check. Abort stops it at once, and the
-            // wait loop blocks until the thread state reads Aborted.
+            // wait loop blocks until the thread has ended.
             bDongleCaptureThreadRunning = false;
             if (DongleCaptureThread != null)
             {
                 if (DongleCaptureThread.ThreadState != System.Threading.ThreadState.Aborted)
                 {
                     DongleCaptureThread.Abort();
-                    while (DongleCaptureThread.ThreadState != System.Threading.ThreadState.Aborted) 
+                    while ((DongleCaptureThread.ThreadState & (System.Threading.ThreadState.Aborted | System.Threading.ThreadState.Stopped)) == 0) 
                         Common.Function.Delay(1); 
                 }
             }

@@ -572,6 +572,9 @@ namespace TSA
         /// </summary>
         private void New_Dongle_Initialize()
         {
+            // The previous dongle's data is no longer read.
+            Close_TSA2012_Receiving_Data_Thread();
+            Close_TSA2015_Receive_Data_Thread(255);
             SpectrumAnalyzer.Marker.MarkFunction.Marker_Initialize();
             CurrentMarksIndex = 0;
             ReferenceLine_Initialize();
