@@ -19,12 +19,14 @@ printf '\\\\?\\hid#vid_0483&pid_5750#7&1a2b3c&0&0000#{4d1e55b2-f16f-11cf-88cb-00
 "$BIN/vsa2017dongle" > "$RUN/vsa2017dongle.log" 2>&1 &
 PIDS=$!
 # ... and a serial line for the TSA2012 adapter, whose port name goes into the adapter settings.
-socat pty,raw,echo=0,link="$RUN/adapter" pty,raw,echo=0,link="$RUN/adapter-device" 2>/dev/null &
+# Mono lists (and the program opens) only ports named /dev/ttyS*, /dev/ttyUSB* or /dev/ttyACM*.
+ADAPTER="/dev/ttyUSB-tsa$(echo "$RUN" | tr / -)"
+socat pty,raw,echo=0,link="$ADAPTER" pty,raw,echo=0,link="$RUN/adapter-device" 2>/dev/null &
 PIDS="$PIDS $!"
 trap 'kill $PIDS 2>/dev/null' EXIT
 sleep 1
 mkdir -p "$HOME/TSA/Adapter"
-echo "$RUN/adapter" > "$HOME/TSA/Adapter/settings.dat"
+echo "$ADAPTER" > "$HOME/TSA/Adapter/settings.dat"
 
 cd "$BIN"
 RUN_MONO=(env LD_PRELOAD="$BIN/libserialshim.so" mono TSA.exe)

@@ -4,6 +4,8 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 export ALSA_CONFIG_PATH="$PWD/stubs/alsa-null.conf"
 # The program keeps its files under the home folder: the tests get one of their own.
-TEST_HOME="${TMPDIR:-/tmp}/tsa-test-home"
-rm -rf "$TEST_HOME"; mkdir -p "$TEST_HOME"
-exec xvfb-run -a -s "-screen 0 1280x800x24" dotnet test tests/TSA.Tests -e HOME="$TEST_HOME" "$@"
+TEST_HOME=$(mktemp -d)
+xvfb-run -a -s "-screen 0 1280x800x24" dotnet test tests/TSA.Tests -e HOME="$TEST_HOME" "$@"
+rc=$?
+rm -rf "$TEST_HOME"
+exit $rc

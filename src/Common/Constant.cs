@@ -69,6 +69,11 @@ namespace Common
         public static readonly string[] DeviceStatusPanelLabelDescriptionText = { "Device:", "Status:", "Serial No.:" };
 
         /// <summary>
+        /// The bottom labels, in the order MainForm.Write_to_Panel fills their contents.
+        /// </summary>
+        public static readonly string[] SignalDescriptionText = { "Mode:", "Start:", "Stop:", "Center:", "Span:", "RBW:", "Ref Level:", "Sweep Time:" };
+
+        /// <summary>
         /// [0] the TSA2012 and a VSA2017 in PLL (swept) mode, [1] a VSA2017 in its other working
         /// mode, [2] any demodulation.
         /// </summary>

@@ -10,9 +10,9 @@ namespace DSP
     public static class VSA2017
     {
         /// <summary>
-        /// FM output = phase step per sample / pi * this value, so a step of +-pi (the Nyquist
-        /// frequency) fills the +-value axis the form sets up. The output is in Hz when the
-        /// value is half the sample rate.
+        /// The form sets this to 10^7 / (µs per division), the +-Hz range of its FM axis: a tenth
+        /// of the sample rate, as a division is a hundred samples. FM output in Hz = phase step
+        /// per sample / 2pi * sample rate = phase step / 2pi * 10 * this value.
         /// </summary>
         public static double CoefficientOfFMDemodulation = 10000;
 
@@ -127,7 +127,7 @@ namespace DSP
                     // arg(z[i] * conj(z[i-1]))
                     double re = _I[i] * _I[i - 1] + _Q[i] * _Q[i - 1];
                     double im = _Q[i] * _I[i - 1] - _I[i] * _Q[i - 1];
-                    result[i] = Math.Atan2(im, re) / Math.PI * CoefficientOfFMDemodulation;
+                    result[i] = Math.Atan2(im, re) / (2 * Math.PI) * 10 * CoefficientOfFMDemodulation;
                 }
             }
             if (_Mode == DongleParameter.VSA2017.DemodulationMode.FM && _Points > 1)
@@ -191,7 +191,7 @@ namespace DSP
 
         /// <summary>
         /// EVM of the dephased samples. The samples per symbol and the symbol timing are found
-        /// from the samples (where the M-th powers cluster best). At each symbol sample
+        /// from the samples (where they sit closest to the ideal points). At each symbol sample
         /// _PointVisible is true and _EVM holds the length of the error vector to the nearest
         /// ideal point; _EVMAverage holds, at every sample, the reference radius (mean symbol
         /// magnitude). _EVM / _EVMAverage * 100 is the EVM in percent.
@@ -207,18 +207,18 @@ namespace DSP
             double offset;
             Constellation(_Mode, out order, out offset);
 
-            // Best clustering over every spacing and offset, then the smallest spacing close to
-            // it (multiples of the true spacing cluster as well).
+            // Smallest error over every spacing and offset, then the smallest spacing close to it
+            // (multiples of the true spacing fit as well; transition samples and a timing half a
+            // symbol off do not).
             int maxSps = Math.Max(1, Math.Min(MaxSamplesPerSymbol, _Points / 4));
-            double[,] metric = new double[maxSps + 1, maxSps];
-            double best = 0;
+            double[,] error = new double[maxSps + 1, maxSps];
+            double best = double.MaxValue;
             for (int s = 1; s <= maxSps; s++)
             {
                 for (int t = 0; t < s; t++)
                 {
-                    Complex sum;
-                    metric[s, t] = Symbol_Clustering(z, _Points, order, t, s, out sum);
-                    best = Math.Max(best, metric[s, t]);
+                    error[s, t] = Symbol_Error(z, _Points, order, offset, t, s);
+                    best = Math.Min(best, error[s, t]);
                 }
             }
             int sps = 0;
@@ -227,7 +227,7 @@ namespace DSP
             {
                 for (int t = 0; t < s; t++)
                 {
-                    if (metric[s, t] >= 0.9 * best && (sps == 0 || metric[s, t] > metric[s, start]))
+                    if (error[s, t] <= 1.5 * best + 0.01 && (sps == 0 || error[s, t] < error[s, start]))
                     {
                         sps = s;
                         start = t;
@@ -287,6 +287,34 @@ namespace DSP
                     _Offset = Math.PI / 4;
                 }
             }
+        }
+
+        /// <summary>
+        /// Mean distance of the samples _Start, _Start + _Step, ... to the nearest ideal point on
+        /// the circle of their mean magnitude, relative to that magnitude.
+        /// </summary>
+        private static double Symbol_Error(Complex[] _Z, int _Points, int _Order, double _Offset, int _Start, int _Step)
+        {
+            double radius = 0;
+            int count = 0;
+            for (int i = _Start; i < _Points; i += _Step)
+            {
+                radius += _Z[i].Magnitude;
+                count++;
+            }
+            if (radius == 0)
+            {
+                return 0;
+            }
+            radius /= count;
+            double sector = 2 * Math.PI / _Order;
+            double sum = 0;
+            for (int i = _Start; i < _Points; i += _Step)
+            {
+                double k = Math.Round((_Z[i].Phase - _Offset) / sector);
+                sum += (_Z[i] - Complex.FromPolarCoordinates(radius, _Offset + k * sector)).Magnitude;
+            }
+            return sum / count / radius;
         }
 
         /// <summary>

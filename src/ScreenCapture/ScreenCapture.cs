@@ -31,7 +31,11 @@ namespace ScreenCapture
                 {
                     graphics.CopyFromScreen(area.Location, Point.Empty, area.Size);
                 }
-                bitmap.Save(_FileName, _Format);
+                // Written through a stream so the file goes where the program's other files go.
+                using (FileStream stream = new FileStream(_FileName, FileMode.Create))
+                {
+                    bitmap.Save(stream, _Format);
+                }
             }
         }
     }

@@ -1063,7 +1063,7 @@ namespace TSA
                             else
                             {
                                 // Sends the next block by incrementing the sub ID; the progress
-                                // text uses the sub ID just acked over SaveFile.
+                                // text uses the sub ID just sent over SaveFile.
                                 Send_Uart_Packet_Command(_TxBuffer, TSA2012Adapter.CommandID.SendCalibrationData, new object[] { (byte)(_TxBuffer[2] + 1), CalibrationFile.TSA2012.CalibrationData });
 
                                 chantext = (Convert.ToDouble(_TxBuffer[2]) / Convert.ToDouble(TSA2012Adapter.SendCalibrationDataCommandSubID.SaveFile) * 100).ToString("0.#") + "% data have been sent!";

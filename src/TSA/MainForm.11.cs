@@ -88,7 +88,7 @@ namespace TSA
                 lblSignalContent[4].Text = UnitConversion.ReturnValueWithUnit(SpanFrequency, UnitString).ToString() + UnitString;
                 UnitString = UnitConversion.ReturnPerfertUnit(SecondFunctionButtonInfo.Unit.Frequency, RBW);
                 lblSignalContent[5].Text = UnitConversion.ReturnValueWithUnit(RBW, UnitString).ToString() + UnitString;
-                lblSignalContent[6].Text = _TSADongle.VSA2017Para.Amplitude.ToString() + UnitConversion.AmplitudeUnit[_TSADongle.VSA2017Para.AmplitudeUnitIndex];
+                lblSignalContent[6].Text = (_TSADongle.VSA2017Para.Amplitude + _TSADongle.VSA2017Para.AdditionalValueForUnit).ToString() + UnitConversion.AmplitudeUnit[_TSADongle.VSA2017Para.AmplitudeUnitIndex];
                 UnitString = UnitConversion.ReturnPerfertUnit(SecondFunctionButtonInfo.Unit.Time, SweepTime);
                 lblSignalContent[7].Text = UnitConversion.ReturnValueWithUnit(SweepTime, UnitString).ToString() + UnitString;
             }

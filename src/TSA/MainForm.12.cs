@@ -926,6 +926,7 @@ namespace TSA
                     if (PlayFileList.Count != 0)
                     {
                         Stop_for_Replay();
+                        tchSpectralAnalysis.TimerEnabled = true;
                     }
                 }
                 else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.RecordSecondFunctionButtons[3].ID)
@@ -999,6 +1000,8 @@ namespace TSA
                     }
 
                     Change_SerialPort(serialPort.PortName, bRemote);
+
+                    bIsSecondFunctionDrawArea = true;
                 }
                 else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.TSA2012AdapterSecondFunctionButtons[2].ID)
                 {

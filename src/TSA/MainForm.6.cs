@@ -277,7 +277,7 @@ namespace TSA
                     bUpdate = true;
                 }
             }
-            else if (nID == CustomizeButtons.SecondFunctionButtonsDefine.GeneralSettingsOfVSA2017SecondFunctionButtons[0].ID)
+            else if (nID == CustomizeButtons.SecondFunctionButtonsDefine.GeneralSettingsOfTSA2012SecondFunctionButtons[0].ID)
             {
                 if (bInputComboBoxClicked == true)
                 {

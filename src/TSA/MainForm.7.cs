@@ -289,7 +289,7 @@ namespace TSA
             // Function_Processing treats the sweep as complete only when this equals the actual
             // point count. The value is reset to 0 by TSA2012_DataArray_Initialize.
             DataArrayMaxLength = Math.Max(DataArrayMaxLength, (_ID + _DataLength));
-            double AmplitudeValue = DongleParameter.TSA2012.Return_Amplitude_Value(curTSADongle);
+            double AmplitudeValue = DongleParameter.TSA2012.AmplitudeArray[curTSADongle.TSA2012Para.Amplitude];
             // dblRawData must hold at least _ID + _DataLength entries. Each received value is
             // shifted by UnitOffset before it is stored.
             for (int iID = _ID; iID < _ID + _DataLength; iID++)
@@ -631,7 +631,7 @@ namespace TSA
         {
             if (SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])
             {
-                LeftAxisMaxValueOfSpectralAnalysis[0] = DongleParameter.TSA2012.Return_Amplitude_Value(_TSADongle);
+                LeftAxisMaxValueOfSpectralAnalysis[0] = DongleParameter.TSA2012.AmplitudeArray[_TSADongle.TSA2012Para.Amplitude];
             }
             else if (SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
             {

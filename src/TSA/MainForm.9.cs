@@ -664,7 +664,7 @@ namespace TSA
                 {
                     // RBW factor in dB = 10 log10(RBW / step). Example: RBW 30000 with step 3000
                     // gives 10 dB.
-                    ChannelPowerFunction.ChannelPower.rbwFactor = 10d * Math.Log10(DongleParameter.TSA2012.Return_RBW_Value(DongleParameter.TSA2012.Return_RBW_Index(_TSADongle), true) / _TSADongle.TSA2012Para.Step);
+                    ChannelPowerFunction.ChannelPower.rbwFactor = 10d * Math.Log10((double)DongleParameter.TSA2012.Return_RBW_Value(DongleParameter.TSA2012.Return_RBW_Index(_TSADongle), true) / _TSADongle.TSA2012Para.Step);
                     Make_ChannelPower_Chart_Areas(_TeeChart, _ChannelPower);
                 }
             }

@@ -111,7 +111,7 @@ namespace TSA
             int w = ClientSize.Width;
             int h = ClientSize.Height;
             int left = w * 22 / 100;
-            int right = w * 11 / 100;
+            int right = w * 13 / 100;
             int deviceHeight = h * 14 / 100;
 
             pnlDeviceStatus[0].Bounds = new Rectangle(0, 0, left, deviceHeight);
@@ -307,7 +307,8 @@ namespace TSA
             {
                 int x = (i % columns) * 2 * labelWidth;
                 int y = (i / columns) * labelHeight;
-                lblSignalDescription[i] = Create_Label(pnlBottomDisplay, string.Empty, new Rectangle(x, y, labelWidth, labelHeight));
+                lblSignalDescription[i] = Create_Label(pnlBottomDisplay, Constant.SignalDescriptionText[i], new Rectangle(x, y, labelWidth, labelHeight));
+                lblSignalDescription[i].TextAlign = ContentAlignment.MiddleRight;
                 lblSignalContent[i] = Create_Label(pnlBottomDisplay, string.Empty, new Rectangle(x + labelWidth, y, labelWidth, labelHeight));
             }
             // The sweep-time label measures the time between two sweeps from this stamp.

@@ -44,9 +44,9 @@ namespace TSA.Tests
         [Fact]
         public void FM_Demodulation_Gives_The_Deviation_In_Hz()
         {
-            // Sample rate 10 kHz, so the coefficient (half the sample rate) makes the output Hz.
+            // Sample rate 10 kHz; the form sets the coefficient to a tenth of the sample rate.
             double fs = 10000, deviation = 1000, tone = 100;
-            DSP.VSA2017.CoefficientOfFMDemodulation = fs / 2;
+            DSP.VSA2017.CoefficientOfFMDemodulation = fs / 10;
             int n = 1000;
             short[] i = new short[n], q = new short[n];
             for (int k = 0; k < n; k++)

@@ -20,6 +20,14 @@ namespace TSA.Tests
 
         private const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
         private readonly string devicesFile = Path.GetTempFileName();
+
+        /// <summary>
+        /// The devices file of the stand-in host: a line a device.
+        /// </summary>
+        public string DevicesFile
+        {
+            get { return devicesFile; }
+        }
         private Process vsa2017Dongle;
         public readonly MainForm Form;
 
@@ -103,6 +111,11 @@ namespace TSA.Tests
             Pump(100);
         }
 
+        public Button Master
+        {
+            get { Button[] system = Get<Button[]>("btnSystem"); return system[system.Length - 1]; }
+        }
+
         public Button Button(string _Array, string _Text)
         {
             return Get<Button[]>(_Array).First(b => b != null && b.Visible && b.Text.Split('\r', '\n')[0] == _Text);
@@ -135,6 +148,46 @@ namespace TSA.Tests
             Set("bInputComboBoxClicked", true);
             Get<ComboBox>("cboInput").SelectedIndex = _Index;
             Pump(50);
+        }
+
+        /// <summary>
+        /// Answers the next folder dialog as a user who picks this folder and presses OK.
+        /// </summary>
+        public void Answer_Folder_Dialog(string _Folder)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm" && f.Visible);
+                if (dialog == null)
+                    return;
+                timer.Dispose();
+                object owner = dialog.GetType().GetField("owner", Members).GetValue(dialog);
+                typeof(FolderBrowserDialog).GetField("selectedPath", Members).SetValue(owner, _Folder);
+                dialog.DialogResult = DialogResult.OK;
+            };
+            timer.Start();
+        }
+
+        /// <summary>
+        /// Answers the next open or save dialog as a user who types this file name (or keeps the
+        /// proposed one when null) and presses Open or Save.
+        /// </summary>
+        public void Answer_File_Dialog(string _FileName)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm" && f.Visible);
+                if (dialog == null)
+                    return;
+                timer.Dispose();
+                object owner = dialog.GetType().GetField("owner", Members).GetValue(dialog);
+                if (_FileName != null)
+                    ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Members).GetValue(owner)).Text = _FileName;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", Members).GetValue(owner)).PerformClick();
+            };
+            timer.Start();
         }
 
         public void Dispose()
