@@ -85,7 +85,6 @@ namespace TSA.Tests
         {
             using (FormSession session = new FormSession(true))
             {
-                Save_Config(session, PresetFolder + "\\Preset1");
                 session.Click("btnFunction", "Marker");
                 session.Click("btnSecondFunction", "Marker");
                 Assert.Equal("On", Caption(session, "Marker"));
@@ -93,7 +92,7 @@ namespace TSA.Tests
                 session.Click("btnSecondFunction", "Last Setting");
                 Assert.Equal("On", Caption(session, "Last Setting"));
 
-                // Switching resets the markers; the last setting brings them back, Preset 1 does not.
+                // Switching resets the markers; only the last setting brings them back.
                 session.Select(FormSession.VSA2017Serial);
                 session.Select(FormSession.TSA2012Serial);
                 Assert.Equal("On", Caption(session, "Last Setting"));
@@ -150,6 +149,8 @@ namespace TSA.Tests
                 session.Answer_Folder_Dialog(folder);
                 Press(session, "Open Record");
                 Assert.Equal("this folder has " + count + " record(s)!", Message(session));
+                Press(session, "Speed");
+                Assert.Equal("x2", Caption(session, "Speed"));
                 chart.Series(2).Clear();
                 Press(session, "Play");
                 Assert.Equal(AllButtons.MasterSwitchStatusText[0], session.Master.Text);
@@ -158,8 +159,8 @@ namespace TSA.Tests
 
                 Press(session, "Pause");
                 Press(session, "Backward");
-                session.Pump(500);
-                Assert.Equal(count - 2, session.Get<int>("PlayFileIndex"));
+                session.Pump(1500);
+                Assert.Equal(count - 3, session.Get<int>("PlayFileIndex"));
             }
         }
 
