@@ -118,7 +118,7 @@ namespace TSA
             {
                 if (bInputComboBoxClicked == true)
                 {
-                    if (curTSADongle.VSA2017Para.ptlVBWTableIndex != ((ComboBox)sender).SelectedIndex)
+                    if (curTSADongle.VSA2017Para.ptlVBWTableIndex != ((ComboBox)sender).SelectedIndex + DongleParameter.VSA2017.VBWTableIndexOffset)
                     {
                         // List positions are shifted by VBWTableIndexOffset to get the table index
                         // that is stored.

@@ -28,13 +28,13 @@ namespace TSA
             Start_ChannelPower_Function(tchSpectralAnalysis, _TSADongle, SpectrumAnalyzer.ChannelPower.ChannelPowerFunction.ChannelPower);
             /********************************************************/
             ulong[] FrequencyList = new ulong[FrequencyArray.Count];
-            // The markers receive frequencies divided back by FrequencyResolutionRatio, undoing
-            // the scaling applied in Create_Frequency_Array.
+            // The markers receive real frequencies: the second product's are divided back by
+            // FrequencyResolutionRatio, undoing the scaling applied in Create_Frequency_Array.
             for (int k = FrequencyList.GetLowerBound(0);
                 k < FrequencyList.GetLength(0);
                 k++)
             {
-                FrequencyList[k] = FrequencyArray[k] / DongleParameter.VSA2017.FrequencyResolutionRatio;
+                FrequencyList[k] = FrequencyArray[k] / (SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1] ? DongleParameter.VSA2017.FrequencyResolutionRatio : 1);
             }
             SpectrumAnalyzer.Marker.MarkFunction.Reset_Markers(SpectrumAnalyzer.Marker.MarkFunction.MarkerOfSpectrumAnalyzer, FrequencyList);
 

@@ -549,9 +549,9 @@ namespace TSA
             if (bIsInvalidValue)
             {
                 str = LimitLineFunction.LimitLineAlarmText;
-                // The ratio divide is applied with no product check, unlike in
-                // Get_Marks_Coordinate.
-                double x = Convert.ToDouble(FrequencyArray[_index]) / Convert.ToDouble(DongleParameter.VSA2017.FrequencyResolutionRatio);
+                // As in Get_Marks_Coordinate, only the second product's frequencies are scaled by
+                // the resolution ratio.
+                double x = Convert.ToDouble(FrequencyArray[_index]) / (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[1] ? Convert.ToDouble(DongleParameter.VSA2017.FrequencyResolutionRatio) : 1d);
                 string XUnit = UnitConversion.ReturnPerfertUnit(SecondFunctionButtonInfo.Unit.Frequency, x);
                 double y = _data;
                 str += " " + UnitConversion.ReturnValueWithUnit(x, XUnit) + XUnit + "  " + y.ToString("0.##");

@@ -368,9 +368,11 @@ namespace TSA
                 Add_Series_to_SpectralAnalysis_TeeChart(tchSpectralAnalysis, ESeriesClass.scShape, EShapeStyle.chasRectangle);
                 tchSpectralAnalysis.Series(i).Color = Ole(Color.Black);
             }
-            // Marker labels are the marks of the traces.
+            // Marker labels are the marks of the traces, found by the trace's series name.
             for (int i = 2; i < 8; i++)
                 tchSpectralAnalysis.Series(i).Marks.Visible = true;
+            for (int i = 0; i < SpectrumAnalyzer.Marker.MarkFunction.SeriesNameWhereMarkerCanLive.Length; i++)
+                tchSpectralAnalysis.Series(Get_tchSpectralAnalysis_Series_Index(i)).Name = SpectrumAnalyzer.Marker.MarkFunction.SeriesNameWhereMarkerCanLive[i];
             tchSpectralAnalysis.OnMouseDown += tchSpectralAnalysis_OnMouseDown;
             tchSpectralAnalysis.OnGetSeriesMark += tchSpectralAnalysis_OnGetSeriesMark;
             tchSpectralAnalysis.OnScroll += tchSpectralAnalysis_OnScroll;

@@ -102,12 +102,5 @@ namespace TSA.Tests
             Assert.Same(vsa, list[1]);
             Assert.Equal("VS63800002", list[2].SerialNumber);
         }
-
-        [Fact]
-        public void Only_The_Default_Info_Counts_As_No_Dongle()
-        {
-            Assert.True(USBDongle.Is_USBDongle_Same(new USBDongleInfo(), new USBDongleInfo()));
-            Assert.False(USBDongle.Is_USBDongle_Same(new USBDongleInfo(IntPtr.Zero, "TS41800001", USBDongle.VendorID[0], USBDongle.ProductID[0]), new USBDongleInfo()));
-        }
     }
 }

@@ -173,14 +173,15 @@ namespace TSA.Tests
                 session.Get<Button[]>("btnAuxiliaryFuction")[2].PerformClick();
                 session.Master.PerformClick();
                 AxTeeChart.AxTChart chart = session.Get<AxTeeChart.AxTChart>("tchSpectralAnalysis");
-                session.Assert_Wait(() => chart.Series(2).Count > 100, "live trace");
+                session.Assert_Wait(() => chart.Series(2).Count == session.Dongle.TSA2012Para.Points, "live trace");
                 session.Master.PerformClick();
                 session.Pump(300);
 
                 session.Click("btnSystem", "Hardcopy");
                 Assert.Equal(Common.Constant.MessageText[0], Message(session));
                 string image = Directory.GetFiles(FoldersOperation.HardcopyFolderPath + "\\" + FormSession.TSA2012Serial, "*.jpg").Single();
-                using (System.Drawing.Image jpeg = System.Drawing.Image.FromStream(File.OpenRead(image)))
+                using (FileStream stream = File.OpenRead(image))
+                using (System.Drawing.Image jpeg = System.Drawing.Image.FromStream(stream))
                 {
                     Assert.Equal(session.Get<Panel>("pnlMainDisplay").ClientSize, jpeg.Size);
                 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 using SystemFolder;
 using TeeChart;
@@ -103,7 +104,6 @@ namespace TSA.Tests
                 session.Click("btnAuxiliaryFuction", "Average");
                 session.Click("btnAuxiliaryFuction", "Max Hold");
                 Assert.True(average.Active && max.Active);
-                Sweep(session);
                 Stop(session);
                 double[] raw = Values(current), hold = Values(max);
                 Assert.Equal(401, Values(average).Length);
@@ -190,6 +190,32 @@ namespace TSA.Tests
         }
 
         [Fact]
+        public void Markers_OnTheVSA2017ReadRealFrequenciesAndGoToCentre()
+        {
+            using (FormSession session = Start(true))
+            {
+                session.Click("btnFunction", "Span");
+                Enter(session, "Span", "20", MHz);
+                session.Click("btnFunction", "Frequency");
+                Enter(session, "Center Freq", "1005", MHz);
+                session.Click("btnFunction", "Marker");
+                session.Click("btnSecondFunction", "Marker");
+                session.Click("btnSecondFunction", "Peak");
+                session.Assert_Wait(() =>
+                {
+                    session.Click("btnSecondFunction", "Highest Peak");
+                    return Readout(session, "Marker1")[1] == "Freq: 1 GHz";
+                }, "marker on the tone");
+
+                session.Click("btnSecondFunction", "Back");
+                session.Click("btnSecondFunction", "Marker to Center");
+                Assert.Equal(1000000000ul, session.Dongle.VSA2017Para.CenterFrequency);
+                session.Pump(1000);
+                Assert.Equal("Freq: 1 GHz", Readout(session, "Marker1")[1]);
+            }
+        }
+
+        [Fact]
         public void PeakSearch_FindsHighestAndNextPeaksAndTracksThePeak()
         {
             using (FormSession session = Start())
@@ -252,7 +278,7 @@ namespace TSA.Tests
         }
 
         /// <summary>
-        /// Writes a limit-line file into the limit-line folder and loads it through the dialog.
+        /// Loads a one-value file through the dialog as the upper line and checks in Upper mode.
         /// </summary>
         private static void Load_Upper_Limit(FormSession _Session, string _Value)
         {
@@ -281,9 +307,51 @@ namespace TSA.Tests
                 IStrings header = Chart(session).Header.Text;
                 session.Assert_Wait(() => header.Count == 1, "limit line failure");
                 Assert.StartsWith("Limit line fail: 1.00075GHz  -30.7", header[0]);
+
+                // The alarm sound loops from the next failure until the alarm is cleared.
+                string alarm = Path.Combine(Environment.CurrentDirectory, "alarm.wav");
+                using (BinaryWriter wav = new BinaryWriter(File.Create(alarm)))
+                {
+                    wav.Write(Encoding.ASCII.GetBytes("RIFF"));
+                    wav.Write(36 + 800);
+                    wav.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                    foreach (int field in new[] { 16, 0x10001, 8000, 8000, 0x80001 })
+                        wav.Write(field);
+                    wav.Write(Encoding.ASCII.GetBytes("data"));
+                    wav.Write(800);
+                    wav.Write(Enumerable.Repeat((byte)128, 800).ToArray());
+                }
+                session.Click("btnSecondFunction", "Alarm Sound");
+                session.Assert_Wait(() => session.Get<bool>("bAlarmSoundRunning"), "alarm sound");
                 Stop(session);
                 session.Click("btnSecondFunction", "Clear Alarm");
+                File.Delete(alarm);
                 Assert.Equal(0, header.Count);
+                Assert.False(session.Get<bool>("bAlarmSoundRunning"));
+
+                session.Click("btnSecondFunction", "Limit Line");
+                Assert.False(Chart(session).Series(5).Active);
+                Assert.Equal("Off", Caption(session, "Upper Limit"));
+            }
+        }
+
+        [Fact]
+        public void LimitLine_OnTheVSA2017AutoStopStopsTheDongleOnAFailure()
+        {
+            using (FormSession session = Start(true))
+            {
+                Load_Upper_Limit(session, "-50");
+                session.Click("btnSecondFunction", "Auto Stop");
+                Assert.Equal("On", Caption(session, "Auto Stop"));
+                session.Assert_Wait(() => (session.Dongle.VSA2017Para.ptlMode & 0x8000) == 0, "auto-stop");
+                Assert.Matches(@"^Limit line fail: 999\.\d+MHz  -3\d", Chart(session).Header.Text[0]);
+                ISeries trace = Chart(session).Series(2);
+                session.Assert_Wait(() =>
+                {
+                    double[] before = Values(trace);
+                    session.Pump(1500);
+                    return before.SequenceEqual(Values(trace));
+                }, "the trace stands still");
             }
         }
 

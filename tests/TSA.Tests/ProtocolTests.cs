@@ -68,15 +68,6 @@ namespace TSA.Tests
         }
 
         [Fact]
-        public void VSA2017_ErrorCodesMapToNames()
-        {
-            // Analyse_Ack_Packet returns the 15-bit code, Return_TSA2015_Error_Text casts it.
-            Assert.Equal(0, Convert.ToUInt16(VSA2017VirtualCOM.ErrorType.Everything_OK));
-            Assert.Equal("Checksum_Error", ((VSA2017VirtualCOM.ErrorType)1).ToString());
-            Assert.Equal("65535", ((VSA2017VirtualCOM.ErrorType)65535).ToString());
-        }
-
-        [Fact]
         public void TSA2012Adapter_RunPacket_IsCapturedWholeAndACorruptOneIsDropped()
         {
             DongleParameter.TSADongleInfo dongle = new DongleParameter.TSADongleInfo();

@@ -228,9 +228,7 @@ namespace TSA.Tests
                 session.Click("btnFunction", "VBW");
                 Assert.Equal("30kHz", Value(session, "VBW"));
                 session.Click("btnSecondFunction", "Auto VBW");
-                Console.Error.WriteLine("DBG1 " + Para(session).AutoVBW + " " + session.Button("btnSecondFunction", "VBW").Enabled + " " + Para(session).ptlVBWTableIndex + " " + Para(session).DongleWorkingMode);
                 session.Choose("VBW", 1);
-                Console.Error.WriteLine("DBG2 " + Para(session).VBW + " " + Para(session).ptlVBWTableIndex + " " + session.Get<ComboBox>("cboInput").Items.Count + " " + session.Get<ComboBox>("cboInput").Tag);
                 Assert.Equal("10kHz", Value(session, "VBW"));
                 Assert.Equal("2", Sent("vbw table index"));
                 session.Click("btnSecondFunction", "Auto VBW");
