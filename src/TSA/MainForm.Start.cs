@@ -458,7 +458,7 @@ namespace TSA
             {
                 _TeeChart.Series(index).asShape.Style = _ShapeStyle.Value;
                 _TeeChart.Series(index).asShape.Font.Size = (int)curFontSize;
-                _TeeChart.Series(index).Color = Ole(Color.White);
+                _TeeChart.Series(index).Color = Ole(Color.DarkBlue);
             }
         }
 

@@ -343,8 +343,9 @@ namespace TSA.Tests
                 Load_Upper_Limit(session, "-50");
                 session.Click("btnSecondFunction", "Auto Stop");
                 Assert.Equal("On", Caption(session, "Auto Stop"));
-                session.Assert_Wait(() => (session.Dongle.VSA2017Para.ptlMode & 0x8000) == 0, "auto-stop");
-                Assert.Matches(@"^Limit line fail: 999\.\d+MHz  -3\d", Chart(session).Header.Text[0]);
+                IStrings header = Chart(session).Header.Text;
+                session.Assert_Wait(() => header.Count == 1 && (session.Dongle.VSA2017Para.ptlMode & 0x8000) == 0, "auto-stop");
+                Assert.Matches(@"^Limit line fail: 999\.\d+MHz  -3\d", header[0]);
                 ISeries trace = Chart(session).Series(2);
                 session.Assert_Wait(() =>
                 {
