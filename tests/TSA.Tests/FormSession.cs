@@ -155,18 +155,11 @@ namespace TSA.Tests
         /// </summary>
         public void Answer_Folder_Dialog(string _Folder)
         {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
+            Answer_Dialog((dialog, owner) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm" && f.Visible);
-                if (dialog == null)
-                    return;
-                timer.Dispose();
-                object owner = dialog.GetType().GetField("owner", Members).GetValue(dialog);
                 typeof(FolderBrowserDialog).GetField("selectedPath", Members).SetValue(owner, _Folder);
                 dialog.DialogResult = DialogResult.OK;
-            };
-            timer.Start();
+            });
         }
 
         /// <summary>
@@ -175,6 +168,19 @@ namespace TSA.Tests
         /// </summary>
         public void Answer_File_Dialog(string _FileName)
         {
+            Answer_Dialog((dialog, owner) =>
+            {
+                if (_FileName != null)
+                    ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Members).GetValue(owner)).Text = _FileName;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", Members).GetValue(owner)).PerformClick();
+            });
+        }
+
+        /// <summary>
+        /// Once the next common dialog shows, answers it with its window and the dialog object.
+        /// </summary>
+        private void Answer_Dialog(Action<Form, object> _Answer)
+        {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
@@ -182,10 +188,7 @@ namespace TSA.Tests
                 if (dialog == null)
                     return;
                 timer.Dispose();
-                object owner = dialog.GetType().GetField("owner", Members).GetValue(dialog);
-                if (_FileName != null)
-                    ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Members).GetValue(owner)).Text = _FileName;
-                ((Button)typeof(FileDialog).GetField("openSaveButton", Members).GetValue(owner)).PerformClick();
+                _Answer(dialog, dialog.GetType().GetField("owner", Members).GetValue(dialog));
             };
             timer.Start();
         }
