@@ -348,6 +348,9 @@ static void handle_packet(const uint8_t *p, size_t n)
      * it reads. */
     out_len = out_pos = 0;
     tcflush(slave_fd, TCIFLUSH);
+    /* Bytes already written to the master can still be on their way to the slave's queue. */
+    usleep(20000);
+    tcflush(slave_fd, TCIFLUSH);
 
     if (sum != (uint32_t)get_le(p + n + 6, 4))
     {
