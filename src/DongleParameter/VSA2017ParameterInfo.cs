@@ -83,5 +83,13 @@ namespace DongleParameter
         {
 
         }
+
+        /// <summary>
+        /// A copy of every setting; all fields are values, so nothing is shared.
+        /// </summary>
+        public VSA2017ParameterInfo Clone()
+        {
+            return (VSA2017ParameterInfo)MemberwiseClone();
+        }
     }
 }

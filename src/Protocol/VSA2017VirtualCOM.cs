@@ -55,9 +55,10 @@ namespace Protocol
         /// Builds the packet into _txBuffer (a new, larger array when it does not fit) and
         /// returns its length.
         /// ConfigDongle: the sub ID marks which settings to apply (32767 all); the payload holds
-        /// the ptl register settings in the order of VSA2017ParameterInfo (ptlFrequency at byte
-        /// 6, ptlMode at bytes 24-25, so bit 7 of byte 25 is the run bit, bit 15 of ptlMode), then
-        /// DemodulationMode and SamplesDividedBySymbol.
+        /// the ptl register settings in the order of VSA2017ParameterInfo (ptlFrequency shifted
+        /// by FrequencyOffset Hz, the frequency the dongle tunes to, at byte 6, ptlMode at bytes
+        /// 24-25, so bit 7 of byte 25 is the run bit, bit 15 of ptlMode), then DemodulationMode
+        /// and SamplesDividedBySymbol.
         /// SendCalibrationTable: the payload is the calibration table at the start of _txBuffer
         /// (entry count in the first two bytes, then two bytes an entry).
         /// </summary>
@@ -69,7 +70,7 @@ namespace Protocol
             if (_ID == Convert.ToByte(CommandID.ConfigDongle))
             {
                 VSA2017ParameterInfo para = _TSADongle.VSA2017Para;
-                writer.Write(para.ptlFrequency);
+                writer.Write((ulong)((long)para.ptlFrequency + para.FrequencyOffset));
                 writer.Write(para.ptlStepFrequency);
                 writer.Write(para.ptlPoints);
                 writer.Write(para.ptlMode);

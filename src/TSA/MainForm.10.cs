@@ -79,16 +79,19 @@ namespace TSA
                         if (newSpanFrequency != _TSADongle.VSA2017Para.SpanFrequency) // for equal case
                         {
                             ulong CenterFrequency = _TSADongle.VSA2017Para.CenterFrequency;
+                            DongleParameter.VSA2017ParameterInfo OldParameter = _TSADongle.VSA2017Para.Clone();
 
                             _TSADongle.VSA2017Para.SpanFrequency = newSpanFrequency;
 
                             // The center is kept fixed while the span changes; if the
-                            // recalculation moves either value, channel power is reset.
+                            // recalculation moves either value, the parameters from before are
+                            // put back and channel power is reset.
                             DongleParameter.VSA2017.Set_Parameter_from_Frequency(ref _TSADongle, DongleParameter.VSA2017.UpdatedFrequencyType.CenterFreq);
                             if (CenterFrequency == _TSADongle.VSA2017Para.CenterFrequency && newSpanFrequency == _TSADongle.VSA2017Para.SpanFrequency)
                             {
                                 return true;
                             }
+                            _TSADongle.VSA2017Para = OldParameter;
                         }
                         else
                             return true;

@@ -570,6 +570,7 @@ namespace TSA
                     // Clearing bit 15 of ptlMode goes with the stop; the rest of the mode bits are
                     // kept.
                     curTSADongle.VSA2017Para.ptlMode = Convert.ToUInt16(curTSADongle.VSA2017Para.ptlMode & 0x7fff);
+                    BeginInvoke(new MethodInvoker(() => btnSystem[btnSystem.Length - 1].Text = AllButtons.Return_Master_Switch_Button_Text(curTSADongle)));
                 }
             }
             return str;

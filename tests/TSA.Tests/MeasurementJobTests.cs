@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using SystemFolder;
 using TeeChart;
@@ -16,7 +15,7 @@ namespace TSA.Tests
     /// </summary>
     public class MeasurementJobTests
     {
-        private const int MHz = 1;
+        private const int MHz = 1, kHz = 2;
 
         private static AxTeeChart.AxTChart Chart(FormSession _Session)
         {
@@ -82,14 +81,22 @@ namespace TSA.Tests
         }
 
         /// <summary>
+        /// Sets the span, then the centre, both in MHz.
+        /// </summary>
+        private static void Span_Around(FormSession _Session, string _Span, string _Centre)
+        {
+            _Session.Click("btnFunction", "Span");
+            Enter(_Session, "Span", _Span, MHz);
+            _Session.Click("btnFunction", "Frequency");
+            Enter(_Session, "Center Freq", _Centre, MHz);
+        }
+
+        /// <summary>
         /// Sweeps 995 MHz to 1.015 GHz: 401 points 50 kHz apart, the tone at point 100.
         /// </summary>
         private static void Narrow_Span(FormSession _Session)
         {
-            _Session.Click("btnFunction", "Span");
-            Enter(_Session, "Span", "20", MHz);
-            _Session.Click("btnFunction", "Frequency");
-            Enter(_Session, "Center Freq", "1005", MHz);
+            Span_Around(_Session, "20", "1005");
             Sweep(_Session);
         }
 
@@ -194,10 +201,7 @@ namespace TSA.Tests
         {
             using (FormSession session = Start(true))
             {
-                session.Click("btnFunction", "Span");
-                Enter(session, "Span", "20", MHz);
-                session.Click("btnFunction", "Frequency");
-                Enter(session, "Center Freq", "1005", MHz);
+                Span_Around(session, "20", "1005");
                 session.Click("btnFunction", "Marker");
                 session.Click("btnSecondFunction", "Marker");
                 session.Click("btnSecondFunction", "Peak");
@@ -308,26 +312,17 @@ namespace TSA.Tests
                 session.Assert_Wait(() => header.Count == 1, "limit line failure");
                 Assert.StartsWith("Limit line fail: 1.00075GHz  -30.7", header[0]);
 
-                // The alarm sound loops from the next failure until the alarm is cleared.
-                string alarm = Path.Combine(Environment.CurrentDirectory, "alarm.wav");
-                using (BinaryWriter wav = new BinaryWriter(File.Create(alarm)))
-                {
-                    wav.Write(Encoding.ASCII.GetBytes("RIFF"));
-                    wav.Write(36 + 800);
-                    wav.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-                    foreach (int field in new[] { 16, 0x10001, 8000, 8000, 0x80001 })
-                        wav.Write(field);
-                    wav.Write(Encoding.ASCII.GetBytes("data"));
-                    wav.Write(800);
-                    wav.Write(Enumerable.Repeat((byte)128, 800).ToArray());
-                }
+                // The alarm that ships beside the program loops from the next failure until the
+                // alarm is cleared, and the form keeps answering meanwhile.
+                Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "alarm.wav")));
+                FieldInfo player = typeof(Common.Function).GetField("Player", BindingFlags.Static | BindingFlags.NonPublic);
                 session.Click("btnSecondFunction", "Alarm Sound");
-                session.Assert_Wait(() => session.Get<bool>("bAlarmSoundRunning"), "alarm sound");
+                session.Assert_Wait(() => session.Get<bool>("bAlarmSoundRunning") && player.GetValue(null) != null, "alarm sound");
                 Stop(session);
                 session.Click("btnSecondFunction", "Clear Alarm");
-                File.Delete(alarm);
                 Assert.Equal(0, header.Count);
                 Assert.False(session.Get<bool>("bAlarmSoundRunning"));
+                Assert.Null(player.GetValue(null));
 
                 session.Click("btnSecondFunction", "Limit Line");
                 Assert.False(Chart(session).Series(5).Active);
@@ -345,6 +340,7 @@ namespace TSA.Tests
                 Assert.Equal("On", Caption(session, "Auto Stop"));
                 IStrings header = Chart(session).Header.Text;
                 session.Assert_Wait(() => header.Count == 1 && (session.Dongle.VSA2017Para.ptlMode & 0x8000) == 0, "auto-stop");
+                session.Assert_Wait(() => session.Master.Text == "Run", "the master caption");
                 Assert.Matches(@"^Limit line fail: 999\.\d+MHz  -3\d", header[0]);
                 ISeries trace = Chart(session).Series(2);
                 session.Assert_Wait(() =>
@@ -378,6 +374,34 @@ namespace TSA.Tests
                 Assert.InRange(power("Channel0"), -31, -29);
                 Assert.InRange(power("Channel-1"), -80, -60);
                 Assert.InRange(power("Channel1"), -80, -60);
+            }
+        }
+
+        [Fact]
+        public void ChannelPower_OnTheVSA2017ARefusedSpanLeavesTheSweepAsItWas()
+        {
+            using (FormSession session = Start(true))
+            {
+                Span_Around(session, "10", "1000");
+                Func<ulong[]> sweep = () =>
+                {
+                    DongleParameter.VSA2017ParameterInfo para = session.Dongle.VSA2017Para;
+                    return new[] { para.StartFrequency, para.CenterFrequency, para.SpanFrequency, para.ptlFrequency, para.ptlStepFrequency, para.ptlPoints };
+                };
+                ulong[] before = sweep();
+                Assert.Equal(1000000000ul, before[1]);
+
+                // The channel bandwidth of the full span at the start does not fit around 1 GHz.
+                session.Click("btnFunction", "Channel Power");
+                session.Click("btnSecondFunction", "Channel Power");
+                Assert.Equal("Channel power parameter error happened!", session.Get<Label>("lblMessage").Text);
+                Assert.Equal(before, sweep());
+
+                Enter(session, "Channel BW", "1", MHz);
+                Enter(session, "Signal BW", "800", kHz);
+                session.Choose("Channels", 1);
+                Assert.Equal("On", Caption(session, "Channel Power"));
+                Assert.Equal(new[] { 1000000000ul, 3000000ul }, new[] { session.Dongle.VSA2017Para.CenterFrequency, session.Dongle.VSA2017Para.SpanFrequency });
             }
         }
 

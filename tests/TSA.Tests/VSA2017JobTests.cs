@@ -15,7 +15,7 @@ namespace TSA.Tests
     /// </summary>
     public class VSA2017JobTests
     {
-        private const int GHz = 0, MHz = 1, Plain = 4;
+        private const int GHz = 0, MHz = 1, kHz = 2, Plain = 4;
         private const int Seconds = 0, Milliseconds = 1;
 
         private static FormSession Start(bool _Run)
@@ -86,16 +86,17 @@ namespace TSA.Tests
         }
 
         /// <summary>
-        /// Waits for the live trace to show the tone at 1 GHz (within 1 % of the span) and level.
+        /// Waits for the live trace to show the tone at its frequency on the chart (1 GHz unless
+        /// given; within 1 % of the span) and level.
         /// </summary>
-        private static void Assert_Tone(FormSession _Session, double _Level)
+        private static void Assert_Tone(FormSession _Session, double _Level, double _Frequency = 1e9)
         {
             double span = Para(_Session).SpanFrequency;
             _Session.Assert_Wait(() =>
             {
                 double[] peak = Peak(_Session);
-                return Math.Abs(peak[0] - 1e9) <= span / 100 && Math.Abs(peak[1] - _Level) <= 3;
-            }, "tone at 1 GHz and " + _Level);
+                return Math.Abs(peak[0] - _Frequency) <= span / 100 && Math.Abs(peak[1] - _Level) <= 3;
+            }, "tone at " + _Frequency + " Hz and " + _Level);
         }
 
         [Fact]
@@ -351,8 +352,18 @@ namespace TSA.Tests
                 Enter(session, "Ampl Offset (dB)", "5", Plain);
                 Assert.Equal("5", Value(session, "Ampl Offset (dB)"));
                 Assert_Tone(session, -25);
-                Enter(session, "Freq Offset (Hz)", "1000", Plain);
-                Assert.Equal("1000", Value(session, "Freq Offset (Hz)"));
+                // The dongle tunes 10 kHz higher, so the tone shows 10 kHz lower.
+                Enter(session, "Freq Offset (Hz)", "10000", Plain);
+                Assert.Equal("10000", Value(session, "Freq Offset (Hz)"));
+                session.Click("btnFunction", "Span");
+                Enter(session, "Span", "100", kHz);
+                session.Click("btnFunction", "Frequency");
+                Enter(session, "Center Freq", "1", GHz);
+                Assert.Equal("999950000", Sent("Freq"));
+                Assert_Tone(session, -25, 1e9 - 1e4);
+                session.Click("btnSystem", "General");
+                Enter(session, "Freq Offset (Hz)", "0", Plain);
+                Assert_Tone(session, -25);
             }
         }
     }
