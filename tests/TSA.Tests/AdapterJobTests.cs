@@ -12,32 +12,38 @@ using Xunit;
 namespace TSA.Tests
 {
     /// <summary>
-    /// The TSA2012 serial adapter (jobs 35 and 36). The adapter's line is a socat pty under a name
-    /// Mono lists as a serial port. Mono opens a pty only with the LD_PRELOAD shim, which the test
-    /// host lacks, and never raises DataReceived: the adapter's replies are fed as
-    /// serialPort_DataReceived feeds them, and the packets the form sends are read from its buffer.
+    /// The TSA2012 serial adapter (jobs 35 and 36). The adapter's line is a socat pty pair: the
+    /// form's end under a name Mono lists as a serial port (opened through the LD_PRELOAD shim
+    /// that test.sh gives the test host), the adapter's end written by the test. Mono never
+    /// raises DataReceived, so the form's handler is called as the event calls it once the reply
+    /// is in the port; the packets the form sends are read from its buffer.
     /// </summary>
     public class AdapterJobTests : IDisposable
     {
         private static readonly SecondFunctionButtonInfo[] Buttons = SecondFunctionButtonsDefine.TSA2012AdapterSecondFunctionButtons;
         private readonly string port = "/dev/ttyUSB-tsa-test-" + Process.GetCurrentProcess().Id;
+        private readonly string adapter = Path.GetTempFileName();
         private readonly string settings = SystemFolder.FoldersOperation.AdapterFolderPath + "\\settings.dat";
         private readonly Process socat;
         private readonly FormSession session;
+        private readonly FileStream adapterEnd;
 
         public AdapterJobTests()
         {
-            socat = Process.Start(new ProcessStartInfo("socat", "-T 60 pty,raw,echo=0,link=" + port + " pty,raw,echo=0") { UseShellExecute = false });
+            File.Delete(adapter);
+            socat = Process.Start(new ProcessStartInfo("socat", "-T 60 pty,raw,echo=0,link=" + port + " pty,raw,echo=0,link=" + adapter) { UseShellExecute = false });
             SystemFolder.FoldersOperation.Create_Folders();
             File.WriteAllText(settings, "COM9\n");
             session = new FormSession();
-            session.Assert_Wait(() => SerialPort.GetPortNames().Contains(port), "adapter line");
+            session.Assert_Wait(() => SerialPort.GetPortNames().Contains(port) && File.Exists(adapter), "adapter line");
+            adapterEnd = new FileStream(adapter, FileMode.Open, FileAccess.Write);
             session.Click("btnSystem", "Adapter");
         }
 
         public void Dispose()
         {
             session.Dispose();
+            adapterEnd.Dispose();
             if (!socat.HasExited)
                 socat.Kill();
             socat.WaitForExit();
@@ -54,32 +60,35 @@ namespace TSA.Tests
             get { return session.Get<List<byte>>("UartTxBuffer"); }
         }
 
+        /// <summary>
+        /// Remote on, then the adapter's port chosen, which the form opens and keeps.
+        /// </summary>
         private void Remote_On()
         {
             session.Click("btnSecondFunction", Buttons[0].Description);
             Assert.Equal(AllButtons.Return_Button_Text(Buttons[0].Description, AllButtons.SwitchStatusText[1], string.Empty), session.Button("btnSecondFunction", Buttons[0].Description).Text);
             Assert.True(session.Button("btnSecondFunction", Buttons[4].Description).Enabled);
+            session.Choose(Buttons[1].Description, Array.IndexOf(SerialPort.GetPortNames(), port));
+            Assert.Equal(port, File.ReadAllText(settings).Trim());
+            Assert.Equal(AllButtons.Return_Button_Text(Buttons[1].Description, port, string.Empty), session.Button("btnSecondFunction", Buttons[1].Description).Text);
+            Assert.True(session.Get<SerialPort>("serialPort").IsOpen);
         }
 
         /// <summary>
-        /// A packet as the adapter sends it, taken in byte by byte as serialPort_DataReceived does.
+        /// A packet as the adapter sends it: written at the adapter's end, and once all of it is
+        /// in the form's port, handed to serialPort_DataReceived on another thread, as the event
+        /// would be raised.
         /// </summary>
         private void Receive(TSA2012Adapter.CommandID _ID, byte _Sub, params byte[] _Payload)
         {
             List<byte> packet = new List<byte> { TSA2012Adapter.PacketHeader, (byte)_ID, _Sub, (byte)_Payload.Length, (byte)(_Payload.Length >> 8) };
             packet.AddRange(_Payload);
             packet.Add(packet.Skip(1).Aggregate((byte)0, (x, b) => (byte)(x ^ b)));
-            List<byte> rx = session.Get<List<byte>>("UartRxBuffer");
-            foreach (byte b in packet)
-            {
-                if (TSA2012Adapter.Capture_Receive_Packet(rx, b))
-                {
-                    object[] args = { rx, Sent, session.Get<string>("CommandString"), 0, null };
-                    string text = (string)session.Call("Analyze_Packet", args);
-                    session.Call("Update_Form", text, args[3], args[4]);
-                    rx.Clear();
-                }
-            }
+            adapterEnd.Write(packet.ToArray(), 0, packet.Count);
+            adapterEnd.Flush();
+            SerialPort serialPort = session.Get<SerialPort>("serialPort");
+            session.Assert_Wait(() => serialPort.BytesToRead == packet.Count, "the reply in the port");
+            System.Threading.Tasks.Task.Run(() => session.Call("serialPort_DataReceived", serialPort, null)).Wait();
             session.Pump(20);
         }
 
@@ -94,9 +103,6 @@ namespace TSA.Tests
         public void Job35_RemoteSweep_SendsRunWithTheSettingsShowsTheDataAndResends()
         {
             Remote_On();
-            session.Choose(Buttons[1].Description, Array.IndexOf(SerialPort.GetPortNames(), port));
-            Assert.Equal(port, File.ReadAllText(settings).Trim());
-            Assert.Equal(AllButtons.Return_Button_Text(Buttons[1].Description, port, string.Empty), session.Button("btnSecondFunction", Buttons[1].Description).Text);
 
             session.Master.PerformClick();
             session.Pump(50);
@@ -125,17 +131,10 @@ namespace TSA.Tests
         public void Job36_Calibration_UploadsAndChecksEveryBlockAndReadsTheSerialNumberBack()
         {
             Remote_On();
-            // The host cannot open the pty, so the button stops at the port check; what it sends
-            // with an open port follows.
-            session.Click("btnSecondFunction", Buttons[3].Description);
-            Assert.Equal(Common.Constant.MessageText[5], Message);
-
             File.WriteAllLines(SystemFolder.FoldersOperation.CalibrationFolderPath + "\\TSA2012Calibration.txt",
                 new[] { "TS41800002" }.Concat(Enumerable.Range(1, 17).Select(i => i.ToString("X2") + "0A0B")));
-            Assert.True(CalibrationFile.TSA2012.Read_Calibration_File(ref CalibrationFile.TSA2012.CalibrationData));
+            session.Click("btnSecondFunction", Buttons[3].Description);
             byte[][] data = CalibrationFile.TSA2012.CalibrationData;
-            session.Set("CommandString", TSA2012Adapter.CommandString[3]);
-            session.Call("Send_Uart_Packet_Command", Sent, TSA2012Adapter.CommandID.SendCalibrationData, new object[] { TSA2012Adapter.SendCalibrationDataCommandSubID.AmplitudeCalibrationTable00, data });
 
             // Each ack sends the next block, up to SaveFile; its ack asks for the data back.
             for (byte sub = 1; sub <= (byte)TSA2012Adapter.SendCalibrationDataCommandSubID.SaveFile; sub++)
@@ -157,7 +156,8 @@ namespace TSA.Tests
             Assert.Equal(new object[] { "TS41800002" }, devices.Items.Cast<object>());
 
             // Read back: the adapter answers with its dongle's serial number.
-            session.Set("CommandString", TSA2012Adapter.CommandString[2]);
+            session.Click("btnSecondFunction", Buttons[2].Description);
+            Assert.Equal(Packet(TSA2012Adapter.CommandID.ReceiveCalibrationData, null), Sent);
             Receive(TSA2012Adapter.CommandID.CalibrationData, (byte)TSA2012Adapter.ReceiveCalibrationDataCommandSubID.SerialNumber, System.Text.Encoding.ASCII.GetBytes("TS41800003"));
             Assert.Equal(new object[] { "TS41800003" }, devices.Items.Cast<object>());
             Assert.Equal("TS41800003", session.Dongle.USBDongleInfo.SerialNumber);
