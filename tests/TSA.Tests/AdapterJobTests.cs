@@ -48,6 +48,7 @@ namespace TSA.Tests
                 socat.Kill();
             socat.WaitForExit();
             File.Delete(port);
+            File.Delete(adapter);
         }
 
         private string Message
