@@ -336,7 +336,7 @@ namespace CustomizeButtons
         };
 
         /// <summary>
-        /// VSA2017 general settings. The frequency offset is stored as typed, in Hz.
+        /// VSA2017 general settings. The frequency offset is stored in Hz.
         /// </summary>
         public static readonly SecondFunctionButtonInfo[] GeneralSettingsOfVSA2017SecondFunctionButtons =
         {

@@ -163,7 +163,9 @@ namespace TSA
             for (int i = 0; i < Files.Length; i++)
             {
                 // Extension includes the leading dot, so the caller passes something like ".tee".
-                if (Files[i].Extension == _ExtensionString)
+                // Only names the loop below can match, a plain number from 1 up, are counted.
+                int FileNumber;
+                if (Files[i].Extension == _ExtensionString && int.TryParse(Path.GetFileNameWithoutExtension(Files[i].Name), out FileNumber) && FileNumber > 0 && (Convert.ToString(FileNumber) + ".tee") == Files[i].Name)
                     TotalTeeFileCount = TotalTeeFileCount + 1;
             }
 
@@ -662,9 +664,8 @@ namespace TSA
         /// <param name="_bEnable">Enable or disable .</param>
         private void Change_SerialPort(string _SerialPortName, bool _bEnable)
         {
-            // for close
-            if (Get_this_SerialPort_Name_Index(serialPort.PortName) != -1)
-                Control_SerialPort(false);
+            // for close, also when the old port is no longer listed
+            Control_SerialPort(false);
 
             // for new
             if (Get_this_SerialPort_Name_Index(_SerialPortName) != -1)

@@ -455,7 +455,9 @@ namespace TSA
                 if (Switch)
                 {
                     curTSADongle.VSA2017Para.ScanMode = (byte)ScanMode.Normal;
+                    curTSADongle.TSA2012Para.ScanMode = (byte)ScanMode.Normal;
                     btnSystem[btnSystem.GetUpperBound(0) - 1].Text = AllButtons.Return_Scan_Mode_Button_Text(curTSADongle);
+                    btnSystem[btnSystem.GetUpperBound(0)].Text = AllButtons.Return_Master_Switch_Button_Text(curTSADongle);
                     Set_Spectral_Analysis_Left_Axis(tchSpectralAnalysis, curTSADongle);
                     tchSpectralAnalysis.Scroll.Enable = TeeChart.EChartScroll.pmNone;
                     tchSpectralAnalysis.Environment.MouseWheelScroll = false;
@@ -481,7 +483,9 @@ namespace TSA
                 if (Switch)
                 {
                     curTSADongle.VSA2017Para.ScanMode = (byte)ScanMode.Normal;
+                    curTSADongle.TSA2012Para.ScanMode = (byte)ScanMode.Normal;
                     btnSystem[btnSystem.GetUpperBound(0) - 1].Text = AllButtons.Return_Scan_Mode_Button_Text(curTSADongle);
+                    btnSystem[btnSystem.GetUpperBound(0)].Text = AllButtons.Return_Master_Switch_Button_Text(curTSADongle);
                     Set_Series_Active_And_Flag(2, false);
                     // Average and max buffers are cleared so they do not carry data from before
                     // the waterfall.

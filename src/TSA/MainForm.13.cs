@@ -106,11 +106,19 @@ namespace TSA
 			this.bCaptureIQThread = true;
 			int num = 0;
 			Win32.OVERLAPPED lpOverlap = default(Win32.OVERLAPPED);
-			// The handle is freed first because this method runs again each time the capture
+			// The handles are freed first because this method runs again each time the capture
 			// thread restarts after a command.
 			if (this.hRxDataBufferObject.IsAllocated)
 			{
 				this.hRxDataBufferObject.Free();
+			}
+			if (this.hIPointObject.IsAllocated)
+			{
+				this.hIPointObject.Free();
+			}
+			if (this.hQPointObject.IsAllocated)
+			{
+				this.hQPointObject.Free();
 			}
 			// The receive buffer and the phase-shift arrays are pinned for as long as the thread
 			// runs. Reads go through raw pointers, and the eye diagram copies from pIPointObject
@@ -397,7 +405,7 @@ namespace TSA
 					}
 					num4 <<= 3;
 					double[] array = new double[num2];
-					for (int k = 0; k < (int)(ptlTxPoints - num4) / num2; k++)
+					for (int k = 0; k < (int)(ptlTxPoints - (num4 >> 3)) / num2; k++)
 					{
 						Marshal.Copy(this.pIPointObject + (k * num3 + num4), array, 0, num2);
 						this.tchEye.Series(num++).AddArray(num2, array, System.Reflection.Missing.Value);

@@ -39,13 +39,17 @@ namespace TSA
             IntPtr _txBufferPointer = _txBufferHandle.AddrOfPinnedObject();
             int _dwProduced = 0;
             Win32.Kernel.PurgeComm(_handle, 15);
-            return Win32.Kernel.WriteFile(_handle, _txBufferPointer, _txBufferSize, ref _dwProduced, ref _oLap);
+            // The handle is opened without overlapped I/O, so the buffer is done with when
+            // WriteFile returns and its pin is released then.
+            int _result = Win32.Kernel.WriteFile(_handle, _txBufferPointer, _txBufferSize, ref _dwProduced, ref _oLap);
+            _txBufferHandle.Free();
+            return _result;
         }
 
         /// <summary>
         /// Reads one 12-byte reply. It must start with DLE and end with DLE, ETX at bytes 10 and
         /// 11. Byte 1 must echo the command ID with bit 7 set, and bytes 4 and 5 must be zero.
-        /// Otherwise the result is 65535.
+        /// Otherwise, or when the reply does not come whole, the result is 65535.
         /// </summary>
         private UInt16 Analyse_Ack_Packet(IntPtr _handle, byte _ID, byte[] _rxBuffer)
         {
@@ -53,13 +57,19 @@ namespace TSA
             GCHandle _rxBufferHandle = GCHandle.Alloc(_rxBuffer, GCHandleType.Pinned);
             IntPtr _rxBufferPointer = _rxBufferHandle.AddrOfPinnedObject();
             int _dwProduced = 0;
-            // Repeats the read until a single call reports exactly 12 bytes.
-            while (_dwProduced != 12)
+            int _received = 0;
+            // Each read appends to the bytes already received until 12 have come. A failed read,
+            // or one that times out with no byte, ends the wait.
+            while (_received != 12)
             {
-                Win32.Kernel.ReadFile(_handle, _rxBufferPointer, 12, ref _dwProduced, ref _oLap);
+                if (Win32.Kernel.ReadFile(_handle, _rxBufferPointer + _received, 12 - _received, ref _dwProduced, ref _oLap) == 0 || _dwProduced == 0)
+                    break;
+                _received += _dwProduced;
             }
+            _rxBufferHandle.Free();
 
-            if (_rxBuffer[0] == Convert.ToByte(Protocol.VSA2017VirtualCOM.RegularByte.DLE)
+            if (_received == 12
+                && _rxBuffer[0] == Convert.ToByte(Protocol.VSA2017VirtualCOM.RegularByte.DLE)
                 && _rxBuffer[10] == Convert.ToByte(Protocol.VSA2017VirtualCOM.RegularByte.DLE)
                 && _rxBuffer[11] == Convert.ToByte(Protocol.VSA2017VirtualCOM.RegularByte.ETX))
             {

@@ -48,6 +48,8 @@ namespace TSA
                 cboInput.Focus();
             }
             Win32.User.keybd_event(Convert.ToByte(((Button)sender).Tag), 0, 0, 0);
+            // KEYEVENTF_KEYUP releases the key again.
+            Win32.User.keybd_event(Convert.ToByte(((Button)sender).Tag), 0, 2, 0);
         }
 
         void Write_to_Input_TextBox(TextBox _InputTextBox, bool _blnIncreasment, Int32 _multiple)
@@ -183,10 +185,13 @@ namespace TSA
             }
             else if (e.KeyValue == Convert.ToInt32(Keys.Right))
             {
-                // At the end, add a trailing zero so there is a new lower digit to step.
+                // At the end, add a trailing zero so there is a new lower digit to step; a whole
+                // number gets the dot first, so its value stays the same.
                 if (((TextBox)sender).SelectionStart == ((TextBox)sender).Text.Length)
                 {
                     e.Handled = true;
+                    if (((TextBox)sender).Text.IndexOf(CustomizeButtons.AllButtons.KeyButtonsDescription[(int)CustomizeButtons.AllButtons.ButtonIndex.Dot]) < 0)
+                        ((TextBox)sender).Text = ((TextBox)sender).Text + CustomizeButtons.AllButtons.KeyButtonsDescription[(int)CustomizeButtons.AllButtons.ButtonIndex.Dot];
                     ((TextBox)sender).Text = ((TextBox)sender).Text + "0";
                     ((TextBox)sender).SelectionStart = ((TextBox)sender).Text.Length;
                 }

@@ -30,9 +30,11 @@ namespace TSA
 
             if( txtInput.Visible == true )
             {
-                if( txtInput.Text != string.Empty )
+                // Text that is not a number yet, such as a lone sign or dot, is left for editing
+                // like an empty box.
+                double dInput;
+                if( double.TryParse( txtInput.Text , out dInput ) )
                 {
-                    double dInput = Convert.ToDouble( txtInput.Text );
 
                     // The clicked button's caption picks the unit. A caption that maps to no unit
                     // index keeps the unit already shown in lblInputUnit.
@@ -295,11 +297,10 @@ namespace TSA
                         }
                         else if( nInputID == SecondFunctionButtonsDefine.GeneralSettingsOfVSA2017SecondFunctionButtons[2].ID )
                         {
-                            // The raw typed number is used here, not dInputValue, so the chosen
-                            // unit does not scale the frequency offset. Convert.ToInt32 rounds it
-                            // to the nearest whole number, and a value outside the Int32 range
-                            // throws.
-                            curTSADongle.VSA2017Para.FrequencyOffset = Convert.ToInt32( dInput );
+                            // The offset is kept in Hz, scaled by the chosen unit like the other
+                            // frequencies. Convert.ToInt32 rounds it to the nearest whole number,
+                            // and a value outside the Int32 range throws.
+                            curTSADongle.VSA2017Para.FrequencyOffset = Convert.ToInt32( dInputValue );
 
                             bn_Need_Update_Second_Function_Window = true;
                             bn_Need_Send_Command = true;

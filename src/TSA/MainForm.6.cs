@@ -496,10 +496,11 @@ namespace TSA
                         searchStartIndex = System.Linq.Enumerable.Count(USBDongle, _usbDongle => _usbDongle.VID == DeviceManagement.USBDongle.VendorID[0] && _usbDongle.PID == DeviceManagement.USBDongle.ProductID[0]);
                         DeviceManagement.SerialDevice.Get_Virtual_SerialPort_Handle(DeviceManagement.USBDongle.VendorID[1], DeviceManagement.USBDongle.ProductID[1], USBDongle, searchStartIndex);
                     }
-                    Write_to_TSADongle(TSADongle, USBDongle);
+                    // TSADongle is changed on the UI thread, which reads it in its handlers; this
+                    // thread waits for the change. The combo box refresh is then sent to the UI
+                    // thread with BeginInvoke, which does not wait for it to finish.
+                    Invoke(new MethodInvoker(() => Write_to_TSADongle(TSADongle, USBDongle)));
 
-                    // TSADongle is changed on this worker thread. The combo box refresh is sent to
-                    // the UI thread with BeginInvoke, which does not wait for it to finish.
                     BeginInvoke(new UpdateHIDInvoke(Refresh_TSA_SerialNumber_ComboBox), new object[] { TSADongle });
                 }
             } while (bDongleCaptureThreadRunning == true);

@@ -401,13 +401,12 @@ namespace TSA
         private string Get_Marks_Infomation_String()
         {
             string str = string.Empty;
-            int Series_Index = Get_tchSpectralAnalysis_Series_Index(MarkFunction.MarkerOfSpectrumAnalyzer[CurrentMarksIndex].SeriesIndex);
             for (int i = MarkFunction.MarkerOfSpectrumAnalyzer.GetLowerBound(0); i < MarkFunction.MarkerOfSpectrumAnalyzer.Length; i++)
             {
                 if (Is_Marks_Visible(i))
                 {
-                    // The count check uses the current marker's series, not marker i's, so other
-                    // markers are gated by the current marker's trace.
+                    // Each marker is shown only once its own trace holds data.
+                    int Series_Index = Get_tchSpectralAnalysis_Series_Index(MarkFunction.MarkerOfSpectrumAnalyzer[i].SeriesIndex);
                     if (tchSpectralAnalysis.Series(Series_Index).Count != 0)
                     {
                         double x = 0d, y = 0d;

@@ -393,16 +393,11 @@ static KeySym vk_to_keysym(uint8_t vk)
     return NoSymbol;
 }
 
-/*
- * The program sends only the key-down (flags 0) and never the key-up; a key left down in X
- * would repeat, so a key-down here is a press and a release, and a key-up does nothing.
- */
+/* A key-down (flags 0) presses the key, a key-up (KEYEVENTF_KEYUP, 2) releases it. */
 EXPORT void keybd_event(uint8_t vk, uint8_t scan, uint32_t flags, uintptr_t extra)
 {
     (void)scan; (void)extra;
     static Display *display;
-    if (flags & 2) /* KEYEVENTF_KEYUP */
-        return;
     pthread_mutex_lock(&lock);
     if (!display)
         display = XOpenDisplay(NULL);
@@ -410,8 +405,7 @@ EXPORT void keybd_event(uint8_t vk, uint8_t scan, uint32_t flags, uintptr_t extr
     KeyCode code = display && sym != NoSymbol ? XKeysymToKeycode(display, sym) : 0;
     if (code)
     {
-        XTestFakeKeyEvent(display, code, True, CurrentTime);
-        XTestFakeKeyEvent(display, code, False, CurrentTime);
+        XTestFakeKeyEvent(display, code, (flags & 2) ? False : True, CurrentTime);
         XFlush(display);
     }
     pthread_mutex_unlock(&lock);

@@ -127,6 +127,17 @@ namespace TSA.Tests
                 Show(session, 3);
                 session.Assert_Wait(() => Chart(session, "tchEye").Series(0).Count == 100
                     && Within(Values(session, "tchEye", 0), -1.1 * Amplitude, 1.1 * Amplitude), "eye traces");
+                // With I first rising through zero at point 50, the 800 points still hold seven
+                // whole traces of 100 points after it, an I and a Q series each.
+                session.Master.PerformClick();
+                session.Pump(200);
+                double[] phase = session.Get<double[]>("iPhaseShiftPoint");
+                for (int j = 0; j < phase.Length; j++)
+                    phase[j] = j < 50 ? -1 : 1;
+                Chart(session, "tchEye").Series(13).Clear();
+                session.Call("TSA2015_Refresh_Chart", session.Dongle);
+                Assert.Equal(100, Chart(session, "tchEye").Series(13).Count);
+                session.Master.PerformClick();
 
                 // The active mode pressed again switches demodulation off.
                 Mode(session, "PSK Demod", "QPSK");

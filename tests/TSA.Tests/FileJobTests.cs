@@ -145,6 +145,8 @@ namespace TSA.Tests
                 Press(session, "Record");
                 session.Pump(200);
                 int count = Directory.GetFiles(folder, "*.tee").Length;
+                // A .tee file whose name is no record number is left out of the playback.
+                File.WriteAllText(folder + "\\notes.tee", string.Empty);
 
                 session.Answer_Folder_Dialog(folder);
                 Press(session, "Open Record");

@@ -99,6 +99,17 @@ namespace TSA.Tests
                 session.Pump(50);
                 Assert.EndsWith("3GHz", button.Text);
 
+                // Right at the end of a whole number opens a decimal place; the value stays.
+                input.Text = "3";
+                input.SelectionStart = 1;
+                session.Call("txtInput_KeyDown", input, new KeyEventArgs(Keys.Right));
+                Assert.Equal("3.0", input.Text);
+                // A lone dot is no number yet: Enter leaves the box open and the value as it was.
+                input.Text = ".";
+                session.Get<Button[]>("btnEnter")[4].PerformClick();
+                Assert.True(input.Visible);
+                Assert.EndsWith("3GHz", button.Text);
+
                 session.Call("txtInput_KeyPress", input, new KeyPressEventArgs((char)Keys.Escape));
                 Assert.False(input.Visible);
             }

@@ -140,6 +140,8 @@ namespace TSA.Tests
             Assert.Equal(1, MarkFunction.Get_Peak_Item1(peaks, true, 3));
             Assert.Equal(5, MarkFunction.Get_Peak_Item1(peaks, false, 3));
             Assert.Equal(5, MarkFunction.Get_Peak_Item1(peaks, false, 5));
+            // A flat trace, such as one not yet swept, has its first point as the peak.
+            Assert.Equal(0, MarkFunction.Get_Peak_Item1(MarkFunction.Make_Peak_List(new double[7], 7, 0.3), 0));
         }
     }
 }

@@ -283,6 +283,19 @@ namespace TSA.Tests
                 Assert.Equal(0x0800, Sent_Mode() & 0x0800);
                 session.Click("btnSecondFunction", "Trigger");
                 Assert.Equal(0, Sent_Mode() & 0x0800);
+
+                // A dongle that does not answer: the command stops waiting for the ack and says so.
+                System.Diagnostics.Process dongle = (System.Diagnostics.Process)typeof(FormSession).GetField("vsa2017Dongle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(session);
+                System.Diagnostics.Process.Start("kill", "-STOP " + dongle.Id).WaitForExit();
+                try
+                {
+                    session.Click("btnSecondFunction", "Trigger");
+                    Assert.Equal("65535", session.Get<Label>("lblMessage").Text);
+                }
+                finally
+                {
+                    System.Diagnostics.Process.Start("kill", "-CONT " + dongle.Id).WaitForExit();
+                }
             }
         }
 
@@ -353,7 +366,7 @@ namespace TSA.Tests
                 Assert.Equal("5", Value(session, "Ampl Offset (dB)"));
                 Assert_Tone(session, -25);
                 // The dongle tunes 10 kHz higher, so the tone shows 10 kHz lower.
-                Enter(session, "Freq Offset (Hz)", "10000", Plain);
+                Enter(session, "Freq Offset (Hz)", "10", kHz);
                 Assert.Equal("10000", Value(session, "Freq Offset (Hz)"));
                 session.Click("btnFunction", "Span");
                 Enter(session, "Span", "100", kHz);

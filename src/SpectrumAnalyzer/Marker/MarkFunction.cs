@@ -222,6 +222,12 @@ namespace SpectrumAnalyzer.Marker
                     peak.Add(new Tuple<int, double>(a, _dataArray[a]));
                 }
             }
+            // A flat trace has no strict local maximum; its first point stands for the peak, so
+            // the list is never empty.
+            if (peak.Count == 0)
+            {
+                peak.Add(new Tuple<int, double>(_dataArray.GetLowerBound(0), _dataArray[_dataArray.GetLowerBound(0)]));
+            }
             Comparison<Tuple<int, double>> sorting = (a, b) => b.Item2.CompareTo(a.Item2);
             peak.Sort(sorting);
             // Keeps peaks at or above a fraction of the range between the highest and lowest peak,
