@@ -29,6 +29,14 @@ namespace TSA.Tests
             get { return devicesFile; }
         }
         private Process vsa2017Dongle;
+
+        /// <summary>
+        /// The stand-in VSA2017 dongle's process, when one was started.
+        /// </summary>
+        public Process VSA2017Dongle
+        {
+            get { return vsa2017Dongle; }
+        }
         public readonly MainForm Form;
 
         /// <summary>

@@ -285,8 +285,8 @@ namespace TSA.Tests
                 Assert.Equal(0, Sent_Mode() & 0x0800);
 
                 // A dongle that does not answer: the command stops waiting for the ack and says so.
-                System.Diagnostics.Process dongle = (System.Diagnostics.Process)typeof(FormSession).GetField("vsa2017Dongle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(session);
-                System.Diagnostics.Process.Start("kill", "-STOP " + dongle.Id).WaitForExit();
+                int dongle = session.VSA2017Dongle.Id;
+                System.Diagnostics.Process.Start("kill", "-STOP " + dongle).WaitForExit();
                 try
                 {
                     session.Click("btnSecondFunction", "Trigger");
@@ -294,7 +294,7 @@ namespace TSA.Tests
                 }
                 finally
                 {
-                    System.Diagnostics.Process.Start("kill", "-CONT " + dongle.Id).WaitForExit();
+                    System.Diagnostics.Process.Start("kill", "-CONT " + dongle).WaitForExit();
                 }
             }
         }
