@@ -105,7 +105,7 @@ namespace CustomizeButtons
         public static string Return_Scan_Mode_Button_Text(TSADongleInfo _TSADongle)
         {
             byte Mode = _TSADongle.TSA2012Para.ScanMode;
-            if (SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+            if (SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
             {
                 Mode = _TSADongle.VSA2017Para.ScanMode;
             }
@@ -117,12 +117,12 @@ namespace CustomizeButtons
             bool Running = false;
             byte Mode = (byte)global::CustomizeButtons.ScanMode.Normal;
             string Product = SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber);
-            if (Product == SpectrumAnalyzer.Model.ProductName[0])
+            if (Product == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
             {
                 Running = _TSADongle.TSA2012Para.Run;
                 Mode = _TSADongle.TSA2012Para.ScanMode;
             }
-            else if (Product == SpectrumAnalyzer.Model.ProductName[1])
+            else if (Product == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
             {
                 // Bit 15 of ptlMode is the VSA2017 run switch.
                 Running = (_TSADongle.VSA2017Para.ptlMode & 0x8000) != 0;

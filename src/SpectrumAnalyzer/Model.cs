@@ -64,11 +64,11 @@ namespace SpectrumAnalyzer
             // All five TSA codes share ProductName[0], while "638" gives ProductName[1].
             if (_SerialNumber.Substring(2, 3) == "418" || _SerialNumber.Substring(2, 3) == "518" || _SerialNumber.Substring(2, 3) == "618" || _SerialNumber.Substring(2, 3) == "818" || _SerialNumber.Substring(2, 3) == "218")
             {
-                return ProductName[0];
+                return ProductName[(int)Modulation.ProductNameIndex.TSA2012];
             }
             else if (_SerialNumber.Substring(2, 3) == "638")
             {
-                return ProductName[1];
+                return ProductName[(int)Modulation.ProductNameIndex.VSA2017];
             }
 
             return ProductName[ProductName.GetLength(0) - 1];

@@ -30,38 +30,38 @@ namespace TSA
                 if (SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0] )
                 {
                     // The start frequency is scaled by ten before Calculate_Frequency, and the
-                    // result in para_0 is what picks the display unit f1, so f1 follows the
+                    // result in startFrequency is what picks the display unit frequencyUnit, so it follows the
                     // adjusted start value rather than the raw setting.
-                    ulong para_0 = Convert.ToUInt64(_TSADongle.TSA2012Para.StartFrequency) * 10;
-                    ulong para_1 = 0;
-                    ulong para_2 = 0;
-                    ulong para_3 = 0xFFFFFFFF;
-                    ulong para_4 = Convert.ToUInt64(_TSADongle.TSA2012Para.Step);
-                    uint para_5 = _TSADongle.TSA2012Para.Points;
+                    ulong startFrequency = Convert.ToUInt64(_TSADongle.TSA2012Para.StartFrequency) * 10;
+                    ulong stopFrequency = 0;
+                    ulong centerFrequency = 0;
+                    ulong spanFrequency = 0xFFFFFFFF;
+                    ulong step = Convert.ToUInt64(_TSADongle.TSA2012Para.Step);
+                    uint points = _TSADongle.TSA2012Para.Points;
                     
-                    DongleParameter.TSA2012.Calculate_Frequency(ref para_0, ref para_1, ref para_2, ref para_3, ref para_4, ref para_5, DongleParameter.TSA2012.FrequencyBand);
+                    DongleParameter.TSA2012.Calculate_Frequency(ref startFrequency, ref stopFrequency, ref centerFrequency, ref spanFrequency, ref step, ref points, DongleParameter.TSA2012.FrequencyBand);
                     
-                    string f1 = UnitConversion.ReturnPerfertUnit(SecondFunctionButtonInfo.Unit.Frequency, para_0);
+                    string frequencyUnit = UnitConversion.ReturnPerfertUnit(SecondFunctionButtonInfo.Unit.Frequency, startFrequency);
                     
                     // The point count is forced odd before it becomes the axis maximum, so an even
                     // count from Calculate_Frequency is raised by one; the axis and the waterfall
                     // axis below both use the adjusted value.
-                    if ((para_5 % 2) != 1)//para_5必須為奇數
-                        para_5++;
+                    if ((points % 2) != 1)//points必須為奇數
+                        points++;
 
                     // Increment is (Maximum - 1 - Minimum) / 10; for example with 401 points it is
                     // 40, giving label ticks at 0, 40, ... 400, which is eleven ticks.
-                    _TeeChart.Axis.Bottom.SetMinMax(0, para_5);
+                    _TeeChart.Axis.Bottom.SetMinMax(0, points);
                     _TeeChart.Axis.Bottom.Increment = (_TeeChart.Axis.Bottom.Maximum - 1 - _TeeChart.Axis.Bottom.Minimum) / 10;
 
                     _TeeChart.Series(0).Clear();
                     // Label ticks sit at every Increment along the bottom axis, so with Maximum =
-                    // para_5 the last tick reads FrequencyArray[para_5]; FrequencyArray must hold
-                    // at least para_5 + 1 entries or this lookup throws.
+                    // points the last tick reads FrequencyArray[points]; FrequencyArray must hold
+                    // at least points + 1 entries or this lookup throws.
                     for (int i = (int)_TeeChart.Axis.Bottom.Minimum ; i <= (int)_TeeChart.Axis.Bottom.Maximum ; i += (int)_TeeChart.Axis.Bottom.Increment)
-                        _TeeChart.Series(0).AddNullXY(i, 0, Convert.ToString(UnitConversion.ReturnValueWithUnit(Convert.ToDouble(FrequencyArray[i]), f1)));
+                        _TeeChart.Series(0).AddNullXY(i, 0, Convert.ToString(UnitConversion.ReturnValueWithUnit(Convert.ToDouble(FrequencyArray[i]), frequencyUnit)));
 
-                    _TeeChart.Axis.Bottom.Title.Caption = Constant.SpectralAnalysisAxisTitle[1] + "[" + f1 + "]";
+                    _TeeChart.Axis.Bottom.Title.Caption = Constant.SpectralAnalysisAxisTitle[1] + "[" + frequencyUnit + "]";
 
                     double tmpMax = 0;
 
@@ -83,7 +83,7 @@ namespace TSA
                     _TeeChart.SubHeader.Text.set_Item(0, Constant.SpectralAnalysisAxisTitle[0] + _TeeChart.Axis.Left.Maximum.ToString("0.##") + " [" + UnitConversion.AmplitudeUnit[_TSADongle.TSA2012Para.AmplitudeUnitIndex] + "]");
 
                     //---------------------配置瀑布系列圖形區背景座標軸大小-------------
-                    tchWaterfallSpectralAnalysis.Axis.Bottom.SetMinMax(0, para_5);
+                    tchWaterfallSpectralAnalysis.Axis.Bottom.SetMinMax(0, points);
                     // The waterfall bottom axis repeats the spectrum chart's range and increment
                     // so its columns line up with the trace above it.
                     tchWaterfallSpectralAnalysis.Axis.Bottom.Increment = (tchWaterfallSpectralAnalysis.Axis.Bottom.Maximum - 1 - tchWaterfallSpectralAnalysis.Axis.Bottom.Minimum) / 10;
@@ -91,18 +91,18 @@ namespace TSA
                     
                     for (int i = (int)tchWaterfallSpectralAnalysis.Axis.Bottom.Minimum ; i <= (int)tchWaterfallSpectralAnalysis.Axis.Bottom.Maximum ; i += (int)tchWaterfallSpectralAnalysis.Axis.Bottom.Increment)
                     {
-                        tchWaterfallSpectralAnalysis.Axis.Bottom.Labels.Add(i, Convert.ToString(UnitConversion.ReturnValueWithUnit(Convert.ToDouble(FrequencyArray[i]), f1)));
+                        tchWaterfallSpectralAnalysis.Axis.Bottom.Labels.Add(i, Convert.ToString(UnitConversion.ReturnValueWithUnit(Convert.ToDouble(FrequencyArray[i]), frequencyUnit)));
                         // Each waterfall label copies the font size of the main spectrum chart's
                         // bottom labels so both charts read alike.
                         tchWaterfallSpectralAnalysis.Axis.Bottom.Labels[tchWaterfallSpectralAnalysis.Axis.Bottom.Labels.Count() - 1].Font.Size = tchSpectralAnalysis.Axis.Bottom.Labels.Font.Size;
                     }
 
-                    tchWaterfallSpectralAnalysis.Axis.Bottom.Title.Caption = Constant.SpectralAnalysisAxisTitle[1] + "[" + f1 + "]";
+                    tchWaterfallSpectralAnalysis.Axis.Bottom.Title.Caption = Constant.SpectralAnalysisAxisTitle[1] + "[" + frequencyUnit + "]";
                     //---------------------配置瀑布系列圖形區背景座標軸大小-------------
                 }
                 else if (SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1] )
                 {
-                    string f1 = UnitConversion.ReturnPerfertUnit(SecondFunctionButtonInfo.Unit.Frequency, _TSADongle.VSA2017Para.StartFrequency);
+                    string frequencyUnit = UnitConversion.ReturnPerfertUnit(SecondFunctionButtonInfo.Unit.Frequency, _TSADongle.VSA2017Para.StartFrequency);
 
                     int tmpDisplayPoints = 0;
                     // In PLL working mode the axis width follows the transmit point count; in
@@ -119,11 +119,11 @@ namespace TSA
                     // The label array is built once with the same increment used by the loop
                     // below, and indexed by point position, so it must cover every tick up to
                     // Maximum.
-                    string[] strFreq = Create_Frequency_Label(FrequencyArray, f1, Convert.ToInt32(_TeeChart.Axis.Bottom.Increment));
+                    string[] strFreq = Create_Frequency_Label(FrequencyArray, frequencyUnit, Convert.ToInt32(_TeeChart.Axis.Bottom.Increment));
                     for (int i = (int)_TeeChart.Axis.Bottom.Minimum ; i <= (int)_TeeChart.Axis.Bottom.Maximum ; i += (int)_TeeChart.Axis.Bottom.Increment)
                         _TeeChart.Series(0).AddNullXY(i, 0, strFreq[i]);
 
-                    _TeeChart.Axis.Bottom.Title.Caption = Constant.SpectralAnalysisAxisTitle[1] + "[" + f1 + "]";
+                    _TeeChart.Axis.Bottom.Title.Caption = Constant.SpectralAnalysisAxisTitle[1] + "[" + frequencyUnit + "]";
                     
                     //---------------------配置瀑布系列圖形區背景座標軸大小-------------
                     tchWaterfallSpectralAnalysis.Axis.Bottom.SetMinMax(0, tmpDisplayPoints);
@@ -136,7 +136,7 @@ namespace TSA
                         tchWaterfallSpectralAnalysis.Axis.Bottom.Labels[tchWaterfallSpectralAnalysis.Axis.Bottom.Labels.Count() - 1].Font.Size = tchSpectralAnalysis.Axis.Bottom.Labels.Font.Size;
                     }
 
-                    tchWaterfallSpectralAnalysis.Axis.Bottom.Title.Caption = Constant.SpectralAnalysisAxisTitle[1] + "[" + f1 + "]";
+                    tchWaterfallSpectralAnalysis.Axis.Bottom.Title.Caption = Constant.SpectralAnalysisAxisTitle[1] + "[" + frequencyUnit + "]";
                     //---------------------配置瀑布系列圖形區背景座標軸大小-------------
 
                     Set_Spectral_Analysis_Left_Axis(_TeeChart, _TSADongle);
@@ -355,17 +355,17 @@ namespace TSA
 	        string tmpMarkString = Get_Marks_Infomation_String();//取出Mark相關字串
 	        if (tmpMarkString != string.Empty)
             {
-		        string[] splitString0 = tmpMarkString.Split(Common.Constant.SeparatorString.ToCharArray()[0]);
-                foreach (string str0 in splitString0)
+		        string[] markRecords = tmpMarkString.Split(Common.Constant.SeparatorString.ToCharArray()[0]);
+                foreach (string markRecord in markRecords)
                 {
-			        string[] splitString1 = str0.Split('#');
-                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(splitString1[0]);
-                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(splitString1[1]);
-                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(splitString1[2]);
-                    maxLen[0] = Math.Max(maxLen[0], Math.Max(Math.Max(splitString1[0].Length, splitString1[1].Length), splitString1[2].Length));
+			        string[] markFields = markRecord.Split('#');
+                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(markFields[0]);
+                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(markFields[1]);
+                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(markFields[2]);
+                    maxLen[0] = Math.Max(maxLen[0], Math.Max(Math.Max(markFields[0].Length, markFields[1].Length), markFields[2].Length));
 
-                    int seq = Get_tchSpectralAnalysis_Series_Index(Convert.ToInt32(splitString1[3]));
-                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Font.Color = tchSpectralAnalysis.Series(seq).Color;
+                    int markSeriesIndex = Get_tchSpectralAnalysis_Series_Index(Convert.ToInt32(markFields[3]));
+                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Font.Color = tchSpectralAnalysis.Series(markSeriesIndex).Color;
 		            Mark_Display_Area_Seq ++;
                 }
         		// Marker records use display series starting at 9; once any marker is shown, delta
@@ -376,17 +376,17 @@ namespace TSA
 	        string tmpDeltaMarkString = Get_DeltaMarks_Infomation_String();//取出Delta Mark相關字串
 	        if (tmpDeltaMarkString != string.Empty)
             {
-		        string[] splitString0 = tmpDeltaMarkString.Split(Common.Constant.SeparatorString.ToCharArray()[0]);
-                foreach (string str0 in splitString0)
+		        string[] deltaMarkRecords = tmpDeltaMarkString.Split(Common.Constant.SeparatorString.ToCharArray()[0]);
+                foreach (string deltaMarkRecord in deltaMarkRecords)
                 {
-			        string[] splitString1 = str0.Split('#');
-                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(splitString1[0]);
-                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(splitString1[1]);
-                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(splitString1[2]);
-                    maxLen[1] = Math.Max(maxLen[1], Math.Max(Math.Max(splitString1[0].Length, splitString1[1].Length), splitString1[2].Length));
+			        string[] deltaMarkFields = deltaMarkRecord.Split('#');
+                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(deltaMarkFields[0]);
+                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(deltaMarkFields[1]);
+                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(deltaMarkFields[2]);
+                    maxLen[1] = Math.Max(maxLen[1], Math.Max(Math.Max(deltaMarkFields[0].Length, deltaMarkFields[1].Length), deltaMarkFields[2].Length));
 
-                    int seq = Get_tchSpectralAnalysis_Series_Index(Convert.ToInt32(splitString1[3]));
-                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Font.Color = tchSpectralAnalysis.Series(seq).Color;
+                    int markSeriesIndex = Get_tchSpectralAnalysis_Series_Index(Convert.ToInt32(deltaMarkFields[3]));
+                    tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Font.Color = tchSpectralAnalysis.Series(markSeriesIndex).Color;
 		            Mark_Display_Area_Seq ++;
                 }
         		Mark_Display_Area_Seq = 14;//Others of Mark顯示區第一行index
@@ -401,7 +401,7 @@ namespace TSA
                 if (Mark_Display_Area_Seq != 9)
                     Mark_Display_Area_Seq = 19;
                 int maxLen_CP = 0;
-                string tmp1 = string.Empty;
+                string channelText = string.Empty;
 
                 for (int i = 0; i < ChannelPower.Value.Count; i++)
                 {
@@ -409,13 +409,13 @@ namespace TSA
 
                     // Channel names count from the centre, so with five channels they read
                     // Channel-2 up to Channel2.
-                    tmp1 = "Channel" + (i - ((ChannelPower.Value.Count - 1) / 2)).ToString();
-                    tchSpectralAnalysis.Series(tmpCPIndex).asShape.Text.Add(tmp1);
-                    maxLen_CP = Math.Max(maxLen_CP, tmp1.Length);
+                    channelText = "Channel" + (i - ((ChannelPower.Value.Count - 1) / 2)).ToString();
+                    tchSpectralAnalysis.Series(tmpCPIndex).asShape.Text.Add(channelText);
+                    maxLen_CP = Math.Max(maxLen_CP, channelText.Length);
 
-                    tmp1 = "P: " + ChannelPower.Value[i].ToString("0.00");
-                    tchSpectralAnalysis.Series(tmpCPIndex).asShape.Text.Add(tmp1);
-                    maxLen_CP = Math.Max(maxLen_CP, tmp1.Length);
+                    channelText = "P: " + ChannelPower.Value[i].ToString("0.00");
+                    tchSpectralAnalysis.Series(tmpCPIndex).asShape.Text.Add(channelText);
+                    maxLen_CP = Math.Max(maxLen_CP, channelText.Length);
 
                     tchSpectralAnalysis.Series(tmpCPIndex).asShape.Font.Color = tchSpectralAnalysis.Series(Get_tchSpectralAnalysis_Series_Index(ChannelPower.SeriesIndex)).Color;
                 }
@@ -443,11 +443,11 @@ namespace TSA
 
                 // Occupied bandwidth is the frequency gap between its two edge points; for the
                 // second product it is divided by the resolution ratio before a unit is chosen.
-                double f0 = FrequencyArray[SpectrumAnalyzer.OccupiedBandwidth.OccupiedBandwidthFunction.OccupiedBandwidth.Coordinate[1]] - FrequencyArray[SpectrumAnalyzer.OccupiedBandwidth.OccupiedBandwidthFunction.OccupiedBandwidth.Coordinate[0]];
+                double bandwidth = FrequencyArray[SpectrumAnalyzer.OccupiedBandwidth.OccupiedBandwidthFunction.OccupiedBandwidth.Coordinate[1]] - FrequencyArray[SpectrumAnalyzer.OccupiedBandwidth.OccupiedBandwidthFunction.OccupiedBandwidth.Coordinate[0]];
                 if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
-                    f0 = f0/DongleParameter.VSA2017.FrequencyResolutionRatio;
-                string units = UnitConversion.ReturnPerfertUnit(SecondFunctionButtonInfo.Unit.Frequency, f0);
-                string tmpOBWString = "OBW: " + UnitConversion.ReturnValueWithUnit(f0, units) + units;
+                    bandwidth = bandwidth/DongleParameter.VSA2017.FrequencyResolutionRatio;
+                string units = UnitConversion.ReturnPerfertUnit(SecondFunctionButtonInfo.Unit.Frequency, bandwidth);
+                string tmpOBWString = "OBW: " + UnitConversion.ReturnValueWithUnit(bandwidth, units) + units;
                 tchSpectralAnalysis.Series(Mark_Display_Area_Seq).asShape.Text.Add(tmpOBWString);
 
                 int maxLen_OBW = tmpOBWString.Length;
@@ -504,14 +504,14 @@ namespace TSA
             {
                 SingleScanSwitchOn = false;
                 
-                tchSpectralAnalysis.Series(2).AddArray(DataArrayMaxLength, dblRawData, System.Reflection.Missing.Value);
+                tchSpectralAnalysis.Series((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Raw).AddArray(DataArrayMaxLength, dblRawData, System.Reflection.Missing.Value);
                 tchSpectralAnalysis.Series(3).AddArray(DataArrayMaxLength, dblAverageData, System.Reflection.Missing.Value);
                 tchSpectralAnalysis.Series(4).AddArray(DataArrayMaxLength, dblMaxData, System.Reflection.Missing.Value);
                 
                 if (SpectralAnalysisNormalSeriesActiveFlag[(int)(SpectralAnalysisNormalSeries.Density)])
                 {
                     DensityFunction.Assign_to_yDensityObject();
-                    tchSpectralAnalysis.Series(1).asColorGrid.AddArrayXYZ(DensityFunction.xDensityObject, DensityFunction.yDensityObject, DensityFunction.zDensityObject);
+                    tchSpectralAnalysis.Series((int)(SpectralAnalysisNormalSeries.Density)).asColorGrid.AddArrayXYZ(DensityFunction.xDensityObject, DensityFunction.yDensityObject, DensityFunction.zDensityObject);
                 }
 
                 if (OccupiedBandwidthIsEnable())

@@ -38,7 +38,7 @@ namespace TSA
 
                     // The clicked button's caption picks the unit. A caption that maps to no unit
                     // index keeps the unit already shown in lblInputUnit.
-                    int nIndex = Return_Enter_Button_Index( ( ( Button )sender ).Text );
+                    int nButtonIndex = Return_Enter_Button_Index( ( ( Button )sender ).Text );
 
                     string strInputUnit = lblInputUnit.Text;
 
@@ -66,9 +66,9 @@ namespace TSA
                     {
                         // The range check lets non-unit buttons, such as a plain Enter, keep the
                         // current unit instead of indexing past the table.
-                        if( nIndex >= UnitConversion.FrequencyUnit.GetLowerBound( 0 ) && nIndex <= UnitConversion.FrequencyUnit.GetUpperBound( 0 ) )
+                        if( nButtonIndex >= UnitConversion.FrequencyUnit.GetLowerBound( 0 ) && nButtonIndex <= UnitConversion.FrequencyUnit.GetUpperBound( 0 ) )
                         {
-                            strInputUnit = UnitConversion.FrequencyUnit[nIndex];
+                            strInputUnit = UnitConversion.FrequencyUnit[nButtonIndex];
                         }
 
                         // From here dInputValue is the typed number scaled by the chosen frequency
@@ -82,19 +82,19 @@ namespace TSA
                         {
                             // TSA2012 frequency band.
                             UInt64 StartFrequency = Convert.ToUInt64( curTSADongle.TSA2012Para.StartFrequency ) * 10;
-                            // Zero for center and current frequency and UInt64.MaxValue for span
+                            // Zero for stop and center frequency and UInt64.MaxValue for span
                             // are the values Calculate_Frequency receives for the quantities not
                             // being edited. Only the field that matches the pressed button is
                             // overwritten below.
+                            UInt64 StopFrequency = 0;
                             UInt64 CenterFrequency = 0;
-                            UInt64 CurrentFrequency = 0;
                             UInt64 SPAN = UInt64.MaxValue;
                             UInt64 Step = Convert.ToUInt64( curTSADongle.TSA2012Para.Step );
                             UInt32 Points = curTSADongle.TSA2012Para.Points;
 
                             if( nInputID == SecondFunctionButtonsDefine.TSA2012FrequencySecondFunctionButtons[0].ID )
                             {
-                                CurrentFrequency = Convert.ToUInt64( dInputValue );
+                                CenterFrequency = Convert.ToUInt64( dInputValue );
                             }
                             else if( nInputID == SecondFunctionButtonsDefine.TSA2012FrequencySecondFunctionButtons[1].ID )
                             {
@@ -102,7 +102,7 @@ namespace TSA
                             }
                             else if( nInputID == SecondFunctionButtonsDefine.TSA2012FrequencySecondFunctionButtons[2].ID )
                             {
-                                CenterFrequency = Convert.ToUInt64( dInputValue );
+                                StopFrequency = Convert.ToUInt64( dInputValue );
 
                                 // Set channel power function to non-channel-power status.
                                 ChannelPower.ChannelPowerFunction.ChannelPower.Enable = false;
@@ -118,7 +118,7 @@ namespace TSA
                             // Calculate_Frequency may change the requested value, so the
                             // comparisons below check whether the value typed differs from the
                             // value actually applied.
-                            TSA2012.Calculate_Frequency( ref StartFrequency , ref CenterFrequency , ref CurrentFrequency , ref SPAN , ref Step , ref Points , TSA2012.FrequencyBand );
+                            TSA2012.Calculate_Frequency( ref StartFrequency , ref StopFrequency , ref CenterFrequency , ref SPAN , ref Step , ref Points , TSA2012.FrequencyBand );
 
                             // The start frequency was multiplied by 10 when read and is divided by
                             // 10 here. For example, a stored 150000 becomes 1500000 for the
@@ -139,7 +139,7 @@ namespace TSA
                             // reopened so it shows the applied value.
                             if( nInputID == SecondFunctionButtonsDefine.TSA2012FrequencySecondFunctionButtons[0].ID )
                             {
-                                if( CurrentFrequency != dInputValue )
+                                if( CenterFrequency != dInputValue )
                                 {
                                     bn_Need_Set_Textbox = true;
                                 }
@@ -153,7 +153,7 @@ namespace TSA
                             }
                             else if( nInputID == SecondFunctionButtonsDefine.TSA2012FrequencySecondFunctionButtons[2].ID )
                             {
-                                if( CenterFrequency != dInputValue )
+                                if( StopFrequency != dInputValue )
                                 {
                                     bn_Need_Set_Textbox = true;
                                 }
@@ -310,9 +310,9 @@ namespace TSA
                     {
                         // This field's input is scaled with the time unit table, not the frequency
                         // one.
-                        if( nIndex >= UnitConversion.TimeUnit.GetLowerBound( 0 ) && nIndex <= UnitConversion.TimeUnit.GetUpperBound( 0 ) )
+                        if( nButtonIndex >= UnitConversion.TimeUnit.GetLowerBound( 0 ) && nButtonIndex <= UnitConversion.TimeUnit.GetUpperBound( 0 ) )
                         {
-                            strInputUnit = UnitConversion.TimeUnit[nIndex];
+                            strInputUnit = UnitConversion.TimeUnit[nButtonIndex];
                         }
 
                         double dInputValue = UnitConversion.ReturnValueWithoutUnit( dInput , strInputUnit );
@@ -359,9 +359,9 @@ namespace TSA
                     }
                     else if( nInputID == SecondFunctionButtonsDefine.VSA2017SweepTimeSecondFunctionButtons[0].ID )
                     {
-                        if( nIndex >= UnitConversion.TimeUnit.GetLowerBound( 0 ) && nIndex <= UnitConversion.TimeUnit.GetUpperBound( 0 ) )
+                        if( nButtonIndex >= UnitConversion.TimeUnit.GetLowerBound( 0 ) && nButtonIndex <= UnitConversion.TimeUnit.GetUpperBound( 0 ) )
                         {
-                            strInputUnit = UnitConversion.TimeUnit[nIndex];
+                            strInputUnit = UnitConversion.TimeUnit[nButtonIndex];
                         }
 
                         double dInputValue = UnitConversion.ReturnValueWithoutUnit( dInput , strInputUnit );
@@ -397,9 +397,9 @@ namespace TSA
                     else if( nInputID == SecondFunctionButtonsDefine.VSA2017DigitalDemodulationSetupSecondFunctionButtons[7].ID ||
                              nInputID == SecondFunctionButtonsDefine.VSA2017AnalogDemodulationSetupSecondFunctionButtons[7].ID )
                     {
-                        if( nIndex >= UnitConversion.TimeUnit.GetLowerBound( 0 ) && nIndex <= UnitConversion.TimeUnit.GetUpperBound( 0 ) )
+                        if( nButtonIndex >= UnitConversion.TimeUnit.GetLowerBound( 0 ) && nButtonIndex <= UnitConversion.TimeUnit.GetUpperBound( 0 ) )
                         {
-                            strInputUnit = UnitConversion.TimeUnit[nIndex];
+                            strInputUnit = UnitConversion.TimeUnit[nButtonIndex];
                         }
 
                         // Convert.ToUInt32 rounds the scaled frame period to a whole number, and
@@ -418,30 +418,30 @@ namespace TSA
                         {
                             // TSA2012 amplitude band.
                             double dAntennaFactor_db = double.MaxValue;
-                            double dGreaterPowerpacksGain_dBm = double.MaxValue;
+                            double dAntennaGain_dBi = double.MaxValue;
 
                             if( nInputID == SecondFunctionButtonsDefine.TSA2012AmplitudeSecondFunctionButtons[2].ID )
                             {
-                                dAntennaFactor_db = ( double )dInput;
+                                dAntennaFactor_db = dInput;
                             }
                             else if( nInputID == SecondFunctionButtonsDefine.TSA2012AmplitudeSecondFunctionButtons[3].ID )
                             {
                                 // TSA2012 frequency band.
                                 UInt64 StartFrequency = Convert.ToUInt64( curTSADongle.TSA2012Para.StartFrequency ) * 10;
+                                UInt64 StopFrequency = 0;
                                 UInt64 CenterFrequency = 0;
-                                UInt64 CurrentFrequency = 0;
                                 UInt64 SPAN = UInt64.MaxValue;
                                 UInt64 Step = Convert.ToUInt64( curTSADongle.TSA2012Para.Step );
                                 UInt32 Points = curTSADongle.TSA2012Para.Points;
 
-                                // The frequency is recalculated only to get the current frequency
+                                // The frequency is recalculated only to get the center frequency
                                 // that the antenna parameter calculation depends on. The stored
                                 // TSA2012 frequency settings are left unchanged.
-                                TSA2012.Calculate_Frequency( ref StartFrequency , ref CenterFrequency , ref CurrentFrequency , ref SPAN , ref Step , ref Points , TSA2012.FrequencyBand );
+                                TSA2012.Calculate_Frequency( ref StartFrequency , ref StopFrequency , ref CenterFrequency , ref SPAN , ref Step , ref Points , TSA2012.FrequencyBand );
 
-                                dGreaterPowerpacksGain_dBm = dInput;
+                                dAntennaGain_dBi = dInput;
 
-                                UnitConversion.Calculate_Antenna_Parameter( ref dAntennaFactor_db , ref dGreaterPowerpacksGain_dBm , CurrentFrequency );
+                                UnitConversion.Calculate_Antenna_Parameter( ref dAntennaFactor_db , ref dAntennaGain_dBi , CenterFrequency );
                             }
 
                             curTSADongle.TSA2012Para.AntennaFactor = dAntennaFactor_db;
@@ -477,11 +477,11 @@ namespace TSA
                         else if( nInputID == SecondFunctionButtonsDefine.VSA2017AmplitudeSecondFunctionButtons[4].ID )
                         {
                             // VSA2017 amplitude band: spectrum analysis amplitude setup.
-                            LeftAxisIncrementOfSpectralAnalysis[0] = Math.Min( 10 , Math.Max( 1 , Convert.ToInt32( dInput ) ) );
+                            LeftAxisIncrementOfSpectralAnalysis[(int)Common.Constant.SpectralAnalysisChartType.Spectrum] = Math.Min( 10 , Math.Max( 1 , Convert.ToInt32( dInput ) ) );
 
                             Set_Spectral_Analysis_Left_Axis( tchSpectralAnalysis , curTSADongle );
 
-                            if( txtInput.Text != Convert.ToString( Convert.ToInt32( LeftAxisIncrementOfSpectralAnalysis[0] ) ) )
+                            if( txtInput.Text != Convert.ToString( Convert.ToInt32( LeftAxisIncrementOfSpectralAnalysis[(int)Common.Constant.SpectralAnalysisChartType.Spectrum] ) ) )
                             {
                                 bn_Need_Set_Textbox = true;
                             }
@@ -491,20 +491,20 @@ namespace TSA
                         else if( nInputID == SecondFunctionButtonsDefine.VSA2017AmplitudeSecondFunctionButtons[2].ID ||
                             nInputID == SecondFunctionButtonsDefine.VSA2017AmplitudeSecondFunctionButtons[3].ID )
                         {
-                            // VSA2017 amplitude band: Antenna factor and greater powerpack gain setup.
+                            // VSA2017 amplitude band: Antenna factor and antenna gain setup.
                             double dAntennaFactor_db = double.MaxValue;
-                            double dGreaterPowerpacksGain_dBm = double.MaxValue;
+                            double dAntennaGain_dBi = double.MaxValue;
 
                             if( nInputID == SecondFunctionButtonsDefine.VSA2017AmplitudeSecondFunctionButtons[2].ID )
                             {
-                                dAntennaFactor_db = ( double )dInput;
+                                dAntennaFactor_db = dInput;
                             }
                             else if( nInputID == SecondFunctionButtonsDefine.VSA2017AmplitudeSecondFunctionButtons[3].ID )
                             {
-                                dGreaterPowerpacksGain_dBm = ( double )dInput;
+                                dAntennaGain_dBi = dInput;
                             }
 
-                            VSA2017.Set_AntennaFactor( ref dAntennaFactor_db , ref dGreaterPowerpacksGain_dBm , ref curTSADongle );
+                            VSA2017.Set_AntennaFactor( ref dAntennaFactor_db , ref dAntennaGain_dBi , ref curTSADongle );
 
                             Set_Spectral_Analysis_Left_Axis( tchSpectralAnalysis , curTSADongle );
 

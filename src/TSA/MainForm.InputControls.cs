@@ -57,19 +57,19 @@ namespace TSA
                 return Convert.ToInt32(Keys.D8);
             else if (KeyString == CustomizeButtons.AllButtons.KeyButtonsDescription[9])
                 return Convert.ToInt32(Keys.D9);
-            else if (KeyString == CustomizeButtons.AllButtons.KeyButtonsDescription[10])
+            else if (KeyString == CustomizeButtons.AllButtons.KeyButtonsDescription[(int)CustomizeButtons.AllButtons.ButtonIndex.Dot])
             {
                 // The decimal key can be described as "." or ","; each maps to its own OEM key
                 // code. Any other symbol at index 10 yields int.MaxValue.
-                if (CustomizeButtons.AllButtons.KeyButtonsDescription[10] == ".")
+                if (CustomizeButtons.AllButtons.KeyButtonsDescription[(int)CustomizeButtons.AllButtons.ButtonIndex.Dot] == ".")
                     return Convert.ToInt32(Keys.OemPeriod);
-                else if (CustomizeButtons.AllButtons.KeyButtonsDescription[10] == ",")
+                else if (CustomizeButtons.AllButtons.KeyButtonsDescription[(int)CustomizeButtons.AllButtons.ButtonIndex.Dot] == ",")
                     return Convert.ToInt32(Keys.Oemcomma);
             }
-            else if (KeyString == CustomizeButtons.AllButtons.KeyButtonsDescription[11])
+            else if (KeyString == CustomizeButtons.AllButtons.KeyButtonsDescription[(int)CustomizeButtons.AllButtons.ButtonIndex.Minus])
             {
                 // Index 11 maps to a key code only when its description is "-".
-                if (CustomizeButtons.AllButtons.KeyButtonsDescription[11] == "-")
+                if (CustomizeButtons.AllButtons.KeyButtonsDescription[(int)CustomizeButtons.AllButtons.ButtonIndex.Minus] == "-")
                     return Convert.ToInt32(Keys.OemMinus);
             }
             else if (KeyString == CustomizeButtons.AllButtons.KeyButtonsDescription[12])

@@ -66,12 +66,12 @@ namespace TSA
             // leading minus, not right after the dot.
             if ((CurrentSelectedIndex != 0) && ((MinusIndex != 0) || (CurrentSelectedIndex != 1)) && (CurrentSelectedIndex != DotIndex + 1 /*Dot doesn't work*/))
             {
-                int digitalcount = 0;
+                int decimalCount = 0;
                 int formatDotCount = 0;
                 if (DotIndex != -1)
                 {
                     // Number of decimals, kept so the result shows as many.
-                    digitalcount = _InputTextBox.TextLength - DotIndex - 1;
+                    decimalCount = _InputTextBox.TextLength - DotIndex - 1;
                     // Power of ten of the digit left of the cursor, e.g. "12.34" with the cursor
                     // at 1 gives 1, a step of 10.
                     formatDotCount = DotIndex - CurrentSelectedIndex;
@@ -88,14 +88,14 @@ namespace TSA
                 }
 
                 double AddValue = Math.Pow(10, formatDotCount) * _multiple;
-                double valule = 0;
+                double newValue = 0;
                 if (_blnIncreasment)
                 {
-                    valule = Convert.ToDouble(_InputTextBox.Text) + AddValue;
+                    newValue = Convert.ToDouble(_InputTextBox.Text) + AddValue;
                 }
                 else
                 {
-                    valule = Convert.ToDouble(_InputTextBox.Text) - AddValue;
+                    newValue = Convert.ToDouble(_InputTextBox.Text) - AddValue;
                 }
                 int Dot = 0;
                 int Minus = 0;
@@ -108,7 +108,7 @@ namespace TSA
                     Minus = 1;
                 }
                 // Characters before the dot, not counting the sign. "-012.50" gives 7-2-1-1 = 3.
-                int IntegralPart = _InputTextBox.TextLength - digitalcount - Dot - Minus;
+                int IntegralPart = _InputTextBox.TextLength - decimalCount - Dot - Minus;
 
                 // One zero per integral digit and per decimal keeps leading zeros and the decimal
                 // count. "-012.50" gives "000.00".
@@ -120,12 +120,12 @@ namespace TSA
                 }
                 FormatString = FormatString + ".";
 
-                for (int i = 0; i < digitalcount; i++)
+                for (int i = 0; i < decimalCount; i++)
                 {
                     FormatString = FormatString + "0";
                 }
 
-                _InputTextBox.Text = valule.ToString(FormatString);
+                _InputTextBox.Text = newValue.ToString(FormatString);
                 // If the result holds no dot, the end of the text is used instead.
                 DotIndex = _InputTextBox.Text.IndexOf(CustomizeButtons.AllButtons.KeyButtonsDescription[(int)CustomizeButtons.AllButtons.ButtonIndex.Dot]);
                 if (DotIndex == -1)
@@ -146,20 +146,19 @@ namespace TSA
                 _InputTextBox.SelectionStart = CurrentSelectedIndex;
                 // Apply the new value at once through the Enter button whose text holds the
                 // current unit.
-                Button btnEnter = Get_Enter_Button(lblInputUnit.Text);
-                btnEnter.PerformClick();
+                Get_Enter_Button(lblInputUnit.Text).PerformClick();
             }
         }
 
         private void txtInput_KeyDown(object sender, KeyEventArgs e)
         {
             //增加或減少/Increase or Decrease
-            if (e.KeyValue == 38 || e.KeyValue == 40)
+            if (e.KeyValue == Convert.ToInt32(Keys.Up) || e.KeyValue == Convert.ToInt32(Keys.Down))
             {
                 // Handled so the arrow changes the value instead of moving the cursor.
                 e.Handled = true;
                 bool blnIncreasment = false;
-                if (e.KeyValue == 38)
+                if (e.KeyValue == Convert.ToInt32(Keys.Up))
                 {
                     blnIncreasment = true;
                 }

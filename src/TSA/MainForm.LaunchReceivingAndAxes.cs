@@ -45,15 +45,15 @@ namespace TSA
                 // first sweep draws.
                 if ((curTSADongle.VSA2017Para.ptlMode & 0x8000) != 0)
                 {
-                    tchSpectralAnalysis.Series(1).Clear();
-                    tchSpectralAnalysis.Series(8).Clear();
+                    tchSpectralAnalysis.Series((int)(SpectralAnalysisNormalSeries.Density)).Clear();
+                    tchSpectralAnalysis.Series((int)(SpectralAnalysisNormalSeries.Waterfall)).Clear();
                 }
             }
 
-            UInt32 TSA2012Points = DongleParameter.TSA.Return_Point_Amount(curTSADongle);
+            UInt32 PointAmount = DongleParameter.TSA.Return_Point_Amount(curTSADongle);
             /********************************************************/
             //display Limit Line
-            SpectrumAnalyzer.LimitLine.LimitLineFunction.Update_LimitLine(SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines, TSA2012Points, tchSpectralAnalysis.Series(5), tchSpectralAnalysis.Series(6));
+            SpectrumAnalyzer.LimitLine.LimitLineFunction.Update_LimitLine(SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines, PointAmount, tchSpectralAnalysis.Series((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.UpperLimitTransparent), tchSpectralAnalysis.Series((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.LowerLimitTransparent));
 
             // TSA parameter initial setting
             SpectrumAnalyzer.Density.DensityFunction.Density_Parameter_Initialize(tchSpectralAnalysis.Axis.Bottom.Maximum, tchSpectralAnalysis.Axis.Left.Maximum);
@@ -66,7 +66,7 @@ namespace TSA
             }
             /********************************************************/
             //Create the Spectral Analysis Waterfall Chart
-            if (SpectralAnalysisNormalSeriesActiveFlag[8])
+            if (SpectralAnalysisNormalSeriesActiveFlag[(int)(SpectralAnalysisNormalSeries.Waterfall)])
             {
                 SpectrumAnalyzer.Waterfall.WaterfallFunction.Waterfall_Parameter_Initialize(tchWaterfallSpectralAnalysis.Axis.Bottom.Maximum);
                 String[] TimeArray = new String[9];
@@ -108,7 +108,7 @@ namespace TSA
 
                 ReferenceLine_Initialize();
 
-                SpectrumAnalyzer.LimitLine.LimitLineFunction.Update_LimitLine(SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines, curTSADongle.TSA2012Para.Points, tchSpectralAnalysis.Series(5), tchSpectralAnalysis.Series(6));
+                SpectrumAnalyzer.LimitLine.LimitLineFunction.Update_LimitLine(SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines, curTSADongle.TSA2012Para.Points, tchSpectralAnalysis.Series((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.UpperLimitTransparent), tchSpectralAnalysis.Series((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.LowerLimitTransparent));
 
             }
         }
@@ -298,7 +298,7 @@ namespace TSA
 
                 // In waterfall mode the data feeds only the waterfall. Markers, density and the
                 // limit-line check are skipped for these points.
-                if (SpectralAnalysisNormalSeriesActiveFlag[8])
+                if (SpectralAnalysisNormalSeriesActiveFlag[(int)(SpectralAnalysisNormalSeries.Waterfall)])
                 {
                     SpectrumAnalyzer.Waterfall.WaterfallFunction.Make_yWaterfall(dblRawData[iID], iID, curTSADongle.TSA2012Para.Points);
                 }
@@ -306,7 +306,7 @@ namespace TSA
                 {
                     Data_Processing(iID);
 
-                    if (SpectralAnalysisNormalSeriesActiveFlag[1])
+                    if (SpectralAnalysisNormalSeriesActiveFlag[(int)(SpectralAnalysisNormalSeries.Density)])
                     {
                         // Density takes the value relative to the reference amplitude, so the top
                         // of the display maps to zero.
@@ -314,7 +314,7 @@ namespace TSA
                     }
                     
                     if (SpectrumAnalyzer.LimitLine.LimitLineFunction.IsLimitLineValid(SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines)
-                        && SpectralAnalysisNormalSeriesActiveFlag[2])
+                        && SpectralAnalysisNormalSeriesActiveFlag[(int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Raw])
                     {
                         String TempInfoString = Get_LimitLine_Result_String(dblRawData[iID], iID, SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines);
                         // Only a non-empty result replaces LimitLineFailInfoString. The last
@@ -329,7 +329,7 @@ namespace TSA
             }
             Function_Processing();
 
-            if (SpectralAnalysisNormalSeriesActiveFlag[8])
+            if (SpectralAnalysisNormalSeriesActiveFlag[(int)(SpectralAnalysisNormalSeries.Waterfall)])
             {
                 // The waterfall row advances only on the packet that ends exactly at the last
                 // actual point. refreshWaterfall then tells the UI refresh to redraw.

@@ -67,9 +67,9 @@ namespace TSA
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             Save_LastSetting_File();
-            if (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[0])
+            if (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
                 Protocol.TSA2012API.Stop_Dongle(curTSADongle);
-            else if (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[1])
+            else if (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                 Stop_TSA2015_Dongle(curTSADongle);
 
             Close_Dongle_Capture_Thread();
@@ -359,9 +359,9 @@ namespace TSA
             SpectralAnalysis_TeeChart_Initialize(tchSpectralAnalysis);
             for (int i = 0; i < 9; i++)
             {
-                Add_Series_to_SpectralAnalysis_TeeChart(tchSpectralAnalysis, i == 1 ? ESeriesClass.scColorGrid : ESeriesClass.scLine, null);
+                Add_Series_to_SpectralAnalysis_TeeChart(tchSpectralAnalysis, i == (int)SpectralAnalysisNormalSeries.Density ? ESeriesClass.scColorGrid : ESeriesClass.scLine, null);
                 tchSpectralAnalysis.Series(i).Color = traceColor[i];
-                tchSpectralAnalysis.Series(i).Active = (i == 0 || i == 2);
+                tchSpectralAnalysis.Series(i).Active = (i == 0 || i == (int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Raw);
             }
             for (int i = 9; i < 29; i++)
             {

@@ -159,14 +159,14 @@ namespace TSA
         {
             ReferenceLineFunction.ReferenceLine = new ReferenceLineInfo(Function.Return_Max_Value(DongleParameter.TSA2012.ScanningPoints));
             // Series 7 is the reference-line trace and is cleared for the new reference object.
-            tchSpectralAnalysis.Series(7).Clear();
-            Set_Series_Active_And_Flag(7, ReferenceLineFunction.ReferenceLine.Enable);
+            tchSpectralAnalysis.Series((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Transparent).Clear();
+            Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Transparent, ReferenceLineFunction.ReferenceLine.Enable);
         }
 
         private void tchSpectralAnalysis_OnGetSeriesMark(object sender, AxTeeChart.ITChartEvents_OnGetSeriesMarkEvent e)
         {
             // Marker labels show only while series flag 1 is off; otherwise the marks are blanked.
-            if (!SpectralAnalysisNormalSeriesActiveFlag[1])
+            if (!SpectralAnalysisNormalSeriesActiveFlag[(int)SpectralAnalysisNormalSeries.Density])
             {
                 e.markText = MarkFunction.Return_Marker_Name(MarkFunction.MarkerOfSpectrumAnalyzer, ((AxTeeChart.AxTChart)sender).Series(e.seriesIndex).Name, e.valueIndex);
             }
@@ -184,7 +184,7 @@ namespace TSA
         {
             if (_MarkSeriesIndex == 0)
             {
-                return 2;
+                return (int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Raw;
             }
             else if (_MarkSeriesIndex == 1)
             {
@@ -196,7 +196,7 @@ namespace TSA
             }
             else if (_MarkSeriesIndex == 3)
             {
-                return 7;
+                return (int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Transparent;
             }
             else
             {
@@ -236,7 +236,7 @@ namespace TSA
             // FrequencyArray holds scaled values for the second product; dividing by the
             // resolution ratio gives real frequency. The value is also stored back on the marker.
             _x = System.Convert.ToDouble(FrequencyArray[MarkFunction.MarkerOfSpectrumAnalyzer[_marksIndex].ValueIndex]);
-            if (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[1])
+            if (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
             {
                 _x = _x / System.Convert.ToDouble(DongleParameter.VSA2017.FrequencyResolutionRatio);
             }
@@ -491,8 +491,8 @@ namespace TSA
         {
             LimitLineFunction.LimitLines = new LimitLineInfo();
             bAlarmSoundRunning = false;
-            Set_Series_Active_And_Flag(5, LimitLineFunction.LimitLines.LimitLineUpperLimitEnable);
-            Set_Series_Active_And_Flag(6, LimitLineFunction.LimitLines.LimitLineLowerLimitEnable);
+            Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.UpperLimitTransparent, LimitLineFunction.LimitLines.LimitLineUpperLimitEnable);
+            Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.LowerLimitTransparent, LimitLineFunction.LimitLines.LimitLineLowerLimitEnable);
         }
 
         private string Input_LimitLineArray(ref double[] _LimitLineSourceArray, ref double[] _LimitLineDestArray)
@@ -550,10 +550,9 @@ namespace TSA
                 str = LimitLineFunction.LimitLineAlarmText;
                 // As in Get_Marks_Coordinate, only the second product's frequencies are scaled by
                 // the resolution ratio.
-                double x = Convert.ToDouble(FrequencyArray[_index]) / (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[1] ? Convert.ToDouble(DongleParameter.VSA2017.FrequencyResolutionRatio) : 1d);
+                double x = Convert.ToDouble(FrequencyArray[_index]) / (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017] ? Convert.ToDouble(DongleParameter.VSA2017.FrequencyResolutionRatio) : 1d);
                 string XUnit = UnitConversion.ReturnPerfertUnit(SecondFunctionButtonInfo.Unit.Frequency, x);
-                double y = _data;
-                str += " " + UnitConversion.ReturnValueWithUnit(x, XUnit) + XUnit + "  " + y.ToString("0.##");
+                str += " " + UnitConversion.ReturnValueWithUnit(x, XUnit) + XUnit + "  " + _data.ToString("0.##");
                 if (_LimitLine.AlarmSound)
                 {
                     // Sound starts only once. The flag stays set until LimitLine_Initialize clears
@@ -594,10 +593,10 @@ namespace TSA
                 // This works only when the trace chosen for channel power is shown: traces 0 to 3
                 // map to chart series 2, 3, 4 and 7, the same as
                 // Get_tchSpectralAnalysis_Series_Index.
-                if ((SpectralAnalysisNormalSeriesActiveFlag[2] && ChannelPowerFunction.ChannelPower.SeriesIndex == 0) ||
+                if ((SpectralAnalysisNormalSeriesActiveFlag[(int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Raw] && ChannelPowerFunction.ChannelPower.SeriesIndex == 0) ||
                     (SpectralAnalysisNormalSeriesActiveFlag[3] && ChannelPowerFunction.ChannelPower.SeriesIndex == 1) ||
                     (SpectralAnalysisNormalSeriesActiveFlag[4] && ChannelPowerFunction.ChannelPower.SeriesIndex == 2) ||
-                    (SpectralAnalysisNormalSeriesActiveFlag[7] && ChannelPowerFunction.ChannelPower.SeriesIndex == 3))
+                    (SpectralAnalysisNormalSeriesActiveFlag[(int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Transparent] && ChannelPowerFunction.ChannelPower.SeriesIndex == 3))
                 {
                     return true;
                 }
@@ -631,7 +630,7 @@ namespace TSA
                 dblArrowYValue = _TeeChart.Axis.Left.Maximum - (_TeeChart.Axis.Left.Maximum - _TeeChart.Axis.Left.Minimum) * Constant.ArrowSeriesPara[3];
                 // Labels are centred on zero: with 5 channels they read CH-2 to CH2. With an even
                 // count, integer division gives 4 channels as CH-1 to CH2.
-                Make_One_Mark_Area(_TeeChart, ChannelChartAreaPoints[i, 0], ChannelChartAreaPoints[i, 1], true, dblArrowYValue, dblArrowLength, tchSpectralAnalysis.Series(1).Marks.Font, "CH" + (i - (_ChannelPower.ChannelNumber - 1) / 2));
+                Make_One_Mark_Area(_TeeChart, ChannelChartAreaPoints[i, 0], ChannelChartAreaPoints[i, 1], true, dblArrowYValue, dblArrowLength, tchSpectralAnalysis.Series((int)SpectralAnalysisNormalSeries.Density).Marks.Font, "CH" + (i - (_ChannelPower.ChannelNumber - 1) / 2));
             }
         }
 
@@ -640,7 +639,7 @@ namespace TSA
             // Earlier areas and channel state are always cleared first, so an invalid setup leaves
             // the chart with no channel areas.
             ChannelPower_Function_Initialize(_TeeChart);
-            if (Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[1])
+            if (Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
             {
                 if (ChannelPowerFunction.IsChannelPowerValid(_TSADongle.VSA2017Para.SpanFrequency, ChannelPowerFunction.ChannelPower))
                 {
@@ -657,7 +656,7 @@ namespace TSA
                     Make_ChannelPower_Chart_Areas(_TeeChart, _ChannelPower);
                 }
             }
-            else if (Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[0])
+            else if (Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
             {
                 // The span is Step * (Points - 1), done in UInt64 to avoid overflow.
                 if (ChannelPowerFunction.IsChannelPowerValid(Convert.ToUInt64(_TSADongle.TSA2012Para.Step) * (_TSADongle.TSA2012Para.Points - 1), ChannelPowerFunction.ChannelPower))

@@ -23,7 +23,7 @@ namespace TSA
         /// </summary>
         private void Write_to_Panel(TSADongleInfo _TSADongle)
         {
-            if (SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])
+            if (SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
             {
                 // The stored start value is multiplied by 10 before use. Calculate_Frequency then
                 // rewrites every by-ref argument, so only the values after the call reach the
@@ -56,7 +56,7 @@ namespace TSA
                 // from. Only this branch sets the stamp.
                 lblSignalContent[7].Tag = DateTime.Now;
             }
-            else if (SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+            else if (SpectrumAnalyzer.Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
             {
                 ulong StartFrequency = _TSADongle.VSA2017Para.StartFrequency;
                 // The stop frequency here is derived as start plus span rather than read from the
@@ -157,28 +157,28 @@ namespace TSA
 
         private void Set_ScrollButton_EnableStatus(Button[] _Buttons, ref Button[] _ScrollButtons)
         {
-            int Counter = 0;
+            int VisibleButtonCount = 0;
             for(int i = _Buttons.GetLowerBound(0); i < _Buttons.Length; i++)
             {
                 if (_Buttons[i].Visible)
                 {
-                    Counter++;
+                    VisibleButtonCount++;
                 }
             }
             // Scroll button 1's Tag holds the count of visible buttons, and scroll button 0's Tag
             // holds how many fit. btnVerticalScroll_Click uses their difference as the scroll
             // limit.
-            _ScrollButtons[1].Tag = Counter;
-            bool Flag = false;
+            _ScrollButtons[1].Tag = VisibleButtonCount;
+            bool CanScroll = false;
             // Scrolling is enabled only when more buttons are visible than fit. An equal count
             // leaves both scroll buttons disabled.
-            if (Counter > Convert.ToInt32(_ScrollButtons[0].Tag))
+            if (VisibleButtonCount > Convert.ToInt32(_ScrollButtons[0].Tag))
             {
-                Flag = true;
+                CanScroll = true;
             }
             for (int i = _ScrollButtons.GetLowerBound(0); i < _ScrollButtons.Length; i++)
             {
-                 _ScrollButtons[i].Enabled = Flag;
+                 _ScrollButtons[i].Enabled = CanScroll;
             }
         }
 
@@ -219,10 +219,10 @@ namespace TSA
                 // Occupied bandwidth counts as active only when its chosen trace is shown.
                 // SeriesIndex 0, 1, 2 and 3 pair with active flags 2, 3, 4 and 7.
                 if (
-                    (SpectralAnalysisNormalSeriesActiveFlag[2] && (SpectrumAnalyzer.OccupiedBandwidth.OccupiedBandwidthFunction.OccupiedBandwidth.SeriesIndex == 0)) ||
+                    (SpectralAnalysisNormalSeriesActiveFlag[(int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Raw] && (SpectrumAnalyzer.OccupiedBandwidth.OccupiedBandwidthFunction.OccupiedBandwidth.SeriesIndex == 0)) ||
                     (SpectralAnalysisNormalSeriesActiveFlag[3] && (SpectrumAnalyzer.OccupiedBandwidth.OccupiedBandwidthFunction.OccupiedBandwidth.SeriesIndex == 1)) ||
                     (SpectralAnalysisNormalSeriesActiveFlag[4] && (SpectrumAnalyzer.OccupiedBandwidth.OccupiedBandwidthFunction.OccupiedBandwidth.SeriesIndex == 2)) ||
-                    ((SpectralAnalysisNormalSeriesActiveFlag[7]) && (SpectrumAnalyzer.OccupiedBandwidth.OccupiedBandwidthFunction.OccupiedBandwidth.SeriesIndex == 3))
+                    ((SpectralAnalysisNormalSeriesActiveFlag[(int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Transparent]) && (SpectrumAnalyzer.OccupiedBandwidth.OccupiedBandwidthFunction.OccupiedBandwidth.SeriesIndex == 3))
                     )
                 {
                     return true;
@@ -249,14 +249,14 @@ namespace TSA
 
             if (Convert.ToString(((Button)sender).Tag) == AllButtons.SystemButtonsDescription[AllButtons.SystemButtonsDescription.Length - 1])
             {
-                if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+                if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                 {
                     if (curTSADongle.VSA2017Para.ScanMode == (byte)ScanMode.Normal)
                     {
                         // Bit 15 of ptlMode is the VSA run switch. The masks toggle only that bit
                         // and keep the lower 15 bits.
-                        UInt16 Temp = Convert.ToUInt16(curTSADongle.VSA2017Para.ptlMode & 0x8000);
-                        if (Temp == 0)
+                        UInt16 RunBit = Convert.ToUInt16(curTSADongle.VSA2017Para.ptlMode & 0x8000);
+                        if (RunBit == 0)
                         {
                             curTSADongle.VSA2017Para.ptlMode = Convert.ToUInt16(curTSADongle.VSA2017Para.ptlMode | 0x8000);
                         }
@@ -274,7 +274,7 @@ namespace TSA
                         SingleScanSwitchOn = true;
                     }
                 }
-                else if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])
+                else if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
                 {
                     if (curTSADongle.TSA2012Para.ScanMode == (byte)ScanMode.Normal)
                     {
@@ -290,12 +290,12 @@ namespace TSA
             }
             else if (Convert.ToString(((Button)sender).Tag) == AllButtons.SystemButtonsDescription[AllButtons.SystemButtonsDescription.Length - 2])
             {
-                if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+                if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                 {
-                    UInt16 Temp = Convert.ToUInt16(curTSADongle.VSA2017Para.ptlMode & 0x8000);
+                    UInt16 RunBit = Convert.ToUInt16(curTSADongle.VSA2017Para.ptlMode & 0x8000);
                     // The scan mode may be changed only while the run bit is set. Otherwise the
                     // user is asked to start the dongle first.
-                    if (Temp != 0)
+                    if (RunBit != 0)
                     {
                         // Steps the scan mode forward by one and wraps from the last mode back to
                         // the first.
@@ -320,7 +320,7 @@ namespace TSA
                         Display_Message("Please run the dongle first!");
                     }
                 }
-                else if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])
+                else if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
                 {
                     if (curTSADongle.TSA2012Para.Run)
                     {
@@ -355,11 +355,11 @@ namespace TSA
                 // One random name is shared by the image and the trace files, so a capture and its
                 // data files can be matched by name.
                 string SaveFilePath = SystemFolder.FoldersOperation.HardcopyFolderPath + SN + "\\" + RandomFileName + ".jpg";
-                ScreenCapture.ScreenCapture.CaptureWindowToFile(((System.IntPtr)pnlMainDisplay.Handle).ToInt32(), SaveFilePath, new System.Drawing.Imaging.ImageFormat(new System.Guid()));
+                ScreenCapture.ScreenCapture.CaptureWindowToFile(pnlMainDisplay.Handle.ToInt32(), SaveFilePath, new System.Drawing.Imaging.ImageFormat(new System.Guid()));
                 // Each dump writes PointAmount values, so the trace arrays must hold at least that
                 // many entries.
                 uint PointAmount = DongleParameter.TSA.Return_Point_Amount(curTSADongle);
-                if (SpectralAnalysisNormalSeriesActiveFlag[2])
+                if (SpectralAnalysisNormalSeriesActiveFlag[(int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Raw])
                 {
                     // A trace file is written only for a trace that is currently shown: 2 for raw,
                     // 3 for average, 4 for max.
@@ -407,14 +407,14 @@ namespace TSA
         {
             bool HasResized = false;
             if (
-                (Convert.ToString(((Button)sender).Text) == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[0]) ||
-                (Convert.ToString(((Button)sender).Text) == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[1]) ||
-                (Convert.ToString(((Button)sender).Text) == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[2])
+                (((Button)sender).Text == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[0]) ||
+                (((Button)sender).Text == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[1]) ||
+                (((Button)sender).Text == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[2])
                 )
             {
                 // Turning on any of the first three trace buttons hides the waterfall first. Only
                 // this branch changes the chart layout and needs the resize at the end.
-                Set_Series_Active_And_Flag(8, false);
+                Set_Series_Active_And_Flag((int)SpectralAnalysisNormalSeries.Waterfall, false);
                 tchWaterfallSpectralAnalysis.Series(0).Active = false;
                 tchWaterfallSpectralAnalysis.SendToBack();
                 HasResized = true;
@@ -422,34 +422,34 @@ namespace TSA
                 // series.
                 bool Switch = !tchSpectralAnalysis.Series(Convert.ToInt32(((Button)sender).Tag) + 2).Active;
                 Set_Series_Active_And_Flag(Convert.ToInt32(((Button)sender).Tag) + 2, Switch);
-                if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+                if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                 {
                     // For the VSA product only, hiding the average or max trace clears its buffer,
                     // so showing it again starts a new accumulation.
                     if (Switch == false)
                     {
-                        if (Convert.ToString(((Button)sender).Text) == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[1])
+                        if (((Button)sender).Text == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[1])
                         {
                             AverageDataArray_Initialize();
                         }
-                        else if (Convert.ToString(((Button)sender).Text) == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[2])
+                        else if (((Button)sender).Text == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[2])
                         {
                             MaxDataArray_Initialize();
                         }
                     }
                 }
             }
-            else if (Convert.ToString(((Button)sender).Text) == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[3])
+            else if (((Button)sender).Text == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[3])
             {
                 // Series 1 cannot be shown together with series 5–8 or the waterfall, so those are
                 // switched off first.
-                Set_Series_Active_And_Flag(5, false);
-                Set_Series_Active_And_Flag(6, false);
-                Set_Series_Active_And_Flag(7, false);
-                Set_Series_Active_And_Flag(8, false);
+                Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.UpperLimitTransparent, false);
+                Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.LowerLimitTransparent, false);
+                Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Transparent, false);
+                Set_Series_Active_And_Flag((int)SpectralAnalysisNormalSeries.Waterfall, false);
                 tchWaterfallSpectralAnalysis.Series(0).Active = false;
                 tchWaterfallSpectralAnalysis.SendToBack();
-                bool Switch = !tchSpectralAnalysis.Series(1).Active;
+                bool Switch = !tchSpectralAnalysis.Series((int)SpectralAnalysisNormalSeries.Density).Active;
                 // Showing series 1 forces Normal scan mode and locks vertical scrolling and the
                 // mouse wheel. Hiding it gives them back.
                 if (Switch)
@@ -467,56 +467,56 @@ namespace TSA
                     tchSpectralAnalysis.Scroll.Enable = TeeChart.EChartScroll.pmVertical;
                     tchSpectralAnalysis.Environment.MouseWheelScroll = true;
                 }
-                Set_Series_Active_And_Flag(1, Switch);
+                Set_Series_Active_And_Flag((int)SpectralAnalysisNormalSeries.Density, Switch);
             }
-            else if (Convert.ToString(((Button)sender).Text) == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[4])
+            else if (((Button)sender).Text == AllButtons.SpectralAnalysisAuxiliaryFuctionButtonsDescription[4])
             {
                 // The waterfall hides the other overlays. While it is on, the raw trace 2 is
                 // hidden too, and it is restored when the waterfall is turned off.
-                Set_Series_Active_And_Flag(1, false);
+                Set_Series_Active_And_Flag((int)SpectralAnalysisNormalSeries.Density, false);
                 Set_Series_Active_And_Flag(3, false);
                 Set_Series_Active_And_Flag(4, false);
-                Set_Series_Active_And_Flag(5, false);
-                Set_Series_Active_And_Flag(6, false);
-                Set_Series_Active_And_Flag(7, false);
-                bool Switch = !tchSpectralAnalysis.Series(8).Active;
+                Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.UpperLimitTransparent, false);
+                Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.LowerLimitTransparent, false);
+                Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Transparent, false);
+                bool Switch = !tchSpectralAnalysis.Series((int)SpectralAnalysisNormalSeries.Waterfall).Active;
                 if (Switch)
                 {
                     curTSADongle.VSA2017Para.ScanMode = (byte)ScanMode.Normal;
                     curTSADongle.TSA2012Para.ScanMode = (byte)ScanMode.Normal;
                     btnSystem[btnSystem.GetUpperBound(0) - 1].Text = AllButtons.Return_Scan_Mode_Button_Text(curTSADongle);
                     btnSystem[btnSystem.GetUpperBound(0)].Text = AllButtons.Return_Master_Switch_Button_Text(curTSADongle);
-                    Set_Series_Active_And_Flag(2, false);
+                    Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Raw, false);
                     // Average and max buffers are cleared so they do not carry data from before
                     // the waterfall.
                     AverageDataArray_Initialize();
                     MaxDataArray_Initialize();
                     tchSpectralAnalysis.Scroll.Enable = TeeChart.EChartScroll.pmNone;
                     tchSpectralAnalysis.Environment.MouseWheelScroll = false;
-                    tchSpectralAnalysis.Series(8).Clear();
+                    tchSpectralAnalysis.Series((int)SpectralAnalysisNormalSeries.Waterfall).Clear();
                     SpectrumAnalyzer.Waterfall.WaterfallFunction.Waterfall_Parameter_Initialize(tchWaterfallSpectralAnalysis.Axis.Bottom.Maximum);
-                    string[] TempTimeString = new string[9];
-                    string TempMaxTimeString = string.Empty;
-                    ulong TempTime = 0;
+                    string[] TimeLabels = new string[9];
+                    string MaxTimeLabel = string.Empty;
+                    ulong SweepTime = 0;
                     // Only the VSA product supplies a sweep time. For other products the time
                     // labels are built from 0.
-                    if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+                    if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                     {
-                        TempTime = VSA2017.Get_Sweep_Time(curTSADongle);                        
+                        SweepTime = VSA2017.Get_Sweep_Time(curTSADongle);                        
                     }
-                    SpectrumAnalyzer.Waterfall.WaterfallFunction.Make_Left_Axis_Labels(TempTime, ref TempTimeString, ref TempMaxTimeString);
+                    SpectrumAnalyzer.Waterfall.WaterfallFunction.Make_Left_Axis_Labels(SweepTime, ref TimeLabels, ref MaxTimeLabel);
                     tchWaterfallSpectralAnalysis.SubHeader.Text.Clear();
-                    tchWaterfallSpectralAnalysis.SubHeader.Text.Add("Ref: " + TempMaxTimeString);
+                    tchWaterfallSpectralAnalysis.SubHeader.Text.Add("Ref: " + MaxTimeLabel);
                     // A range of 0 to 80 with a step of 10 gives nine ticks, one for each of the
                     // nine time labels.
                     tchWaterfallSpectralAnalysis.Axis.Left.SetMinMax(0, 80);
                     tchWaterfallSpectralAnalysis.Axis.Left.Increment = 10;
                     tchWaterfallSpectralAnalysis.Axis.Left.Labels.Clear();
-                    for (int i = 0; i < TempTimeString.Length; i++)
+                    for (int i = 0; i < TimeLabels.Length; i++)
                     {
                         // Labels are placed at multiples of the main chart's left-axis increment,
                         // and their font size is copied from the main chart's left-axis labels.
-                        tchWaterfallSpectralAnalysis.Axis.Left.Labels.Add(i * tchSpectralAnalysis.Axis.Left.Increment, TempTimeString[i]);
+                        tchWaterfallSpectralAnalysis.Axis.Left.Labels.Add(i * tchSpectralAnalysis.Axis.Left.Increment, TimeLabels[i]);
                         tchWaterfallSpectralAnalysis.Axis.Left.Labels[tchWaterfallSpectralAnalysis.Axis.Left.Labels.Count() - 1].Font.Size = tchSpectralAnalysis.Axis.Left.Labels.Font.Size;
                     }
                     tchWaterfallSpectralAnalysis.Series(0).Clear();
@@ -527,14 +527,14 @@ namespace TSA
                 }
                 else
                 {
-                    Set_Series_Active_And_Flag(2, true);
+                    Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Raw, true);
                     tchSpectralAnalysis.Scroll.Enable = TeeChart.EChartScroll.pmVertical;
                     tchSpectralAnalysis.Environment.MouseWheelScroll = true;
                     Set_Spectral_Analysis_Left_Axis(tchSpectralAnalysis, curTSADongle);
                     tchWaterfallSpectralAnalysis.Series(0).Active = false;
                     tchWaterfallSpectralAnalysis.SendToBack();
                 }
-                Set_Series_Active_And_Flag(8, Switch);
+                Set_Series_Active_And_Flag((int)SpectralAnalysisNormalSeries.Waterfall, Switch);
             }
             // Only the trace buttons 0–2 change the display area and need it recalculated.
             if (HasResized)

@@ -33,7 +33,7 @@ namespace TSA
                 // signal bandwidth; otherwise it falls through to the error and the reset.
                 if (ChannelPower.ChannelPowerFunction.ChannelPower.ChannelBandWidth > (ChannelPower.ChannelPowerFunction.ChannelPower.SignalBandWidth))
                 {
-                    if (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[0])
+                    if (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
                     {
                         // Start frequency is stored divided by 10, so it is scaled up here and
                         // divided again when written back.
@@ -72,7 +72,7 @@ namespace TSA
                         else
                             return true;
                     }
-                    else if (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[1])
+                    else if (Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                     {
                         ulong newSpanFrequency = Convert.ToUInt64(ChannelPower.ChannelPowerFunction.ChannelPower.ChannelBandWidth * ChannelPower.ChannelPowerFunction.ChannelPower.ChannelNumber);
 
@@ -247,12 +247,12 @@ namespace TSA
             Set_Spectral_Analysis_TeeChart_Series_Font((int)curFontSize);
 
             // set left axis min max
-            string CenterFreqString = Convert.ToString(tchSpectralAnalysis.SubHeader.Text[0]);
+            string refLevelText = Convert.ToString(tchSpectralAnalysis.SubHeader.Text[0]);
             // The reference level is read from the subheader text between the first axis title and
             // the next "[", and the left axis shows it down to 80 below.
-            int tempStartIndex = CenterFreqString.IndexOf(Constant.SpectralAnalysisAxisTitle[0]) + Constant.SpectralAnalysisAxisTitle[0].Length;
-            int tempLength = CenterFreqString.IndexOf("[", tempStartIndex) - tempStartIndex;
-            double RefLev = Convert.ToDouble(CenterFreqString.Substring(tempStartIndex, tempLength).Trim());
+            int refLevelStartIndex = refLevelText.IndexOf(Constant.SpectralAnalysisAxisTitle[0]) + Constant.SpectralAnalysisAxisTitle[0].Length;
+            int refLevelLength = refLevelText.IndexOf("[", refLevelStartIndex) - refLevelStartIndex;
+            double RefLev = Convert.ToDouble(refLevelText.Substring(refLevelStartIndex, refLevelLength).Trim());
             tchSpectralAnalysis.Axis.Left.SetMinMax(RefLev - 80, RefLev);
 
             // set series to specific active state
@@ -467,20 +467,20 @@ namespace TSA
             }
 
             // Series 5 shows the upper limit line and series 6 the lower one.
-            Set_Series_Active_And_Flag(5, SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineUpperLimitEnable);
+            Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.UpperLimitTransparent, SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineUpperLimitEnable);
 
-            Set_Series_Active_And_Flag(6, SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineLowerLimitEnable);
+            Set_Series_Active_And_Flag((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.LowerLimitTransparent, SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineLowerLimitEnable);
 
             if (SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineUpperLimitEnable)
                 SpectrumAnalyzer.LimitLine.LimitLineFunction.Redraw_LimitLine(
-                    tchSpectralAnalysis.Series(5),
+                    tchSpectralAnalysis.Series((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.UpperLimitTransparent),
                     SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines,
                     SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLineType.UpperLimit
                     );
 
             if (SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineLowerLimitEnable)
                 SpectrumAnalyzer.LimitLine.LimitLineFunction.Redraw_LimitLine(
-                    tchSpectralAnalysis.Series(6),
+                    tchSpectralAnalysis.Series((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.LowerLimitTransparent),
                     SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines,
                     SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLineType.LowerLimit
                     );
@@ -555,9 +555,9 @@ namespace TSA
 
             // A new SerialPort is only used for its default port name, which becomes the default
             // setting.
-            SerialPort defaultbranch = new SerialPort();
+            SerialPort defaultPort = new SerialPort();
 
-            sw.WriteLine(defaultbranch.PortName);
+            sw.WriteLine(defaultPort.PortName);
 
             sw.Close();
         }
@@ -638,7 +638,7 @@ namespace TSA
         {
             // error handler
             // normally can find
-            int branchindex = -1;
+            int notFoundIndex = -1;
 
             // check serial port
             string[] PortNames = SerialPort.GetPortNames();
@@ -654,7 +654,7 @@ namespace TSA
                 }
             }
 
-            return branchindex;
+            return notFoundIndex;
         }
 
         /// <summary>
@@ -791,21 +791,21 @@ namespace TSA
                     // packet instead of joining it to new bytes.
                     Check_Overtime(UartRxBuffer, ref PreviousRxTime);
    
-                    byte curUART = Convert.ToByte(serialPort.ReadByte());
+                    byte receivedByte = Convert.ToByte(serialPort.ReadByte());
 
                     // uart adapter do the capture job for TSA
                     // get the full packet
-                    if (TSA2012Adapter.Capture_Receive_Packet(UartRxBuffer, curUART))
+                    if (TSA2012Adapter.Capture_Receive_Packet(UartRxBuffer, receivedByte))
                     {
-                        int TxInvokeInfo = 0;
+                        int invokeCode = 0;
 
-                        object oParameter = null;
+                        object otherParameter = null;
 
-                        string chanText = Analyze_Packet(UartRxBuffer, UartTxBuffer, CommandString, ref TxInvokeInfo, ref oParameter);
+                        string messageText = Analyze_Packet(UartRxBuffer, UartTxBuffer, CommandString, ref invokeCode, ref otherParameter);
 
                         // Analysis runs on the serial thread, but form updates go to the UI thread
                         // through BeginInvoke.
-                        this.BeginInvoke(new UpdateFormInvoke(Update_Form), chanText, TxInvokeInfo, oParameter);
+                        this.BeginInvoke(new UpdateFormInvoke(Update_Form), messageText, invokeCode, otherParameter);
 
                         UartRxBuffer.Clear();
                     }
@@ -863,7 +863,7 @@ namespace TSA
         private void tmrAckOvertime_Elapsed(object sender, System.EventArgs e)
         {
             // mean resend only
-            string chanText = string.Empty;
+            string messageText = string.Empty;
 
             resendCount++;
 
@@ -875,12 +875,12 @@ namespace TSA
                 Control_Overtime_Timer(false);
 
                 // error message
-                chanText = Constant.MessageText[3];
+                messageText = Constant.MessageText[3];
             }
             else
             {
                 // message
-                chanText = Constant.MessageText[4];
+                messageText = Constant.MessageText[4];
 
                 // Resends whatever is in the shared TX buffer, so it must still hold the last
                 // command sent.
@@ -888,7 +888,7 @@ namespace TSA
             }
 
             // The timer may fire off the UI thread, so the message goes through BeginInvoke.
-            this.BeginInvoke(new DisplayMessagePanelInvoke(Display_Message), chanText);
+            this.BeginInvoke(new DisplayMessagePanelInvoke(Display_Message), messageText);
         }
 
         /// <summary>
@@ -916,14 +916,14 @@ namespace TSA
         {
             // The serial number is the 10 ASCII bytes that follow the 5-byte header; a shorter
             // packet throws here.
-            byte[] tempbuff = new byte[10];
+            byte[] serialNumberBytes = new byte[10];
 
-            for (int i = tempbuff.GetLowerBound(0); i < tempbuff.GetLength(0); i++)
+            for (int i = serialNumberBytes.GetLowerBound(0); i < serialNumberBytes.GetLength(0); i++)
             {
-                tempbuff[i] = _RxBuffer[5 + i];
+                serialNumberBytes[i] = _RxBuffer[5 + i];
             }
 
-            String serialNumber = System.Text.Encoding.ASCII.GetString(tempbuff);
+            String serialNumber = System.Text.Encoding.ASCII.GetString(serialNumberBytes);
 
             Write_to_TSADongle(serialNumber);
         }
@@ -939,7 +939,7 @@ namespace TSA
             TSADongle.Clear();
             DongleParameter.TSADongleInfo newTSAInfo = new DongleParameter.TSADongleInfo();
 
-            if (Model.Return_Product_Name(_serialNumber) == Model.ProductName[0])
+            if (Model.Return_Product_Name(_serialNumber) == Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
             {
                 DongleParameter.TSA2012.Set_Default_Value(
                     ref newTSAInfo,
@@ -965,7 +965,7 @@ namespace TSA
         /// <returns>The message text to display.</returns>
         private string Analyze_Packet(List<byte> _RxBuffer, List<byte> _TxBuffer, string _CommandString, ref int _InvokeCode, ref object _otherParameter)
         {
-            string chantext = string.Empty;
+            string messageText = string.Empty;
 
             // A Nack is handled the same way for every command: the resend timer stops and the
             // error code in byte 2 becomes the message.
@@ -973,7 +973,7 @@ namespace TSA
             {
                 Control_Overtime_Timer(false);
 
-                chantext = Return_TSA2012_Error_Text((TSA2012.ErrorType)_RxBuffer[2]);
+                messageText = Return_TSA2012_Error_Text((TSA2012.ErrorType)_RxBuffer[2]);
             }
             else
             {
@@ -985,7 +985,7 @@ namespace TSA
                     {
                         Control_Overtime_Timer(false);
 
-                        chantext = Return_TSA2012_Error_Text((TSA2012.ErrorType)_RxBuffer[2]);
+                        messageText = Return_TSA2012_Error_Text((TSA2012.ErrorType)_RxBuffer[2]);
 
                         // Invoke codes: 1 refreshes the serial number list, 2 relaunches the
                         // dongle, 3 refreshes the sweep with the start point.
@@ -1030,7 +1030,7 @@ namespace TSA
                     {
                         Control_Overtime_Timer(false);
 
-                        chantext = Return_TSA2012_Error_Text((TSA2012.ErrorType)_RxBuffer[2]);
+                        messageText = Return_TSA2012_Error_Text((TSA2012.ErrorType)_RxBuffer[2]);
                     }
                 }
                 else if (_CommandString == TSA2012Adapter.CommandString[2]) // read back
@@ -1039,7 +1039,7 @@ namespace TSA
                     {
                         Control_Overtime_Timer(false);
 
-                        chantext = Return_TSA2012_Error_Text((TSA2012.ErrorType)_RxBuffer[2]);
+                        messageText = Return_TSA2012_Error_Text((TSA2012.ErrorType)_RxBuffer[2]);
                     }
                     else if (_RxBuffer[1] == Convert.ToByte(TSA2012Adapter.CommandID.CalibrationData) &&
                         _RxBuffer[2] == Convert.ToByte(TSA2012Adapter.ReceiveCalibrationDataCommandSubID.SerialNumber))
@@ -1070,14 +1070,14 @@ namespace TSA
                                 // text uses the sub ID just sent over SaveFile.
                                 Send_Uart_Packet_Command(_TxBuffer, TSA2012Adapter.CommandID.SendCalibrationData, new object[] { (byte)(_TxBuffer[2] + 1), CalibrationFile.TSA2012.CalibrationData });
 
-                                chantext = (Convert.ToDouble(_TxBuffer[2]) / Convert.ToDouble(TSA2012Adapter.SendCalibrationDataCommandSubID.SaveFile) * 100).ToString("0.#") + "% data have been sent!";
+                                messageText = (Convert.ToDouble(_TxBuffer[2]) / Convert.ToDouble(TSA2012Adapter.SendCalibrationDataCommandSubID.SaveFile) * 100).ToString("0.#") + "% data have been sent!";
                             }
                         }
                         else if (_TxBuffer[1] == Convert.ToByte(TSA2012Adapter.CommandID.ReceiveCalibrationData))
                         {
                             Control_Overtime_Timer(false);
 
-                            chantext = "Start to check out!";
+                            messageText = "Start to check out!";
                         }
                     }
                     else if (_RxBuffer[1] == Convert.ToByte(TSA2012Adapter.CommandID.CalibrationData)
@@ -1092,7 +1092,7 @@ namespace TSA
                                 // Progress counts sub IDs from zero up to FrequencyOffset, so the
                                 // ratio uses index plus one over the count; the last sub ID gives
                                 // 100%.
-                                chantext = chantext + (Convert.ToDouble(_RxBuffer[2] + 1) / (Convert.ToDouble(TSA2012Adapter.ReceiveCalibrationDataCommandSubID.FrequencyOffset) + 1) * 100).ToString("0.#") + "% data have been check out successfully!";
+                                messageText = messageText + (Convert.ToDouble(_RxBuffer[2] + 1) / (Convert.ToDouble(TSA2012Adapter.ReceiveCalibrationDataCommandSubID.FrequencyOffset) + 1) * 100).ToString("0.#") + "% data have been check out successfully!";
 
                                 // Advances the sub ID kept in the last sent packet so the next
                                 // matching reply is compared against the next block.
@@ -1108,14 +1108,14 @@ namespace TSA
                             }
                             else
                             {
-                                chantext = "Error happened in " + (Convert.ToDouble(_RxBuffer[2]) / (Convert.ToDouble(TSA2012Adapter.ReceiveCalibrationDataCommandSubID.FrequencyOffset) + 1) * 100).ToString("0.#") + "% !";
+                                messageText = "Error happened in " + (Convert.ToDouble(_RxBuffer[2]) / (Convert.ToDouble(TSA2012Adapter.ReceiveCalibrationDataCommandSubID.FrequencyOffset) + 1) * 100).ToString("0.#") + "% !";
                             }
                         }
                     }
                 }
             }
 
-            return chantext;
+            return messageText;
         }
 
 

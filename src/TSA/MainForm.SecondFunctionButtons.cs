@@ -94,7 +94,7 @@ namespace TSA
                     // The amplitude table is rebuilt only for the TSA2012 model, because it
                     // depends on whether an external attenuator is enabled. The index is then
                     // clamped to the new table.
-                    if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])
+                    if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
                     {
                         DongleParameter.TSA2012.AmplitudeArray = DongleParameter.TSA2012.Make_Amplitude_Array(curTSADongle, DongleParameter.TSA2012.FrequencyBand);
 
@@ -121,7 +121,7 @@ namespace TSA
 
                     bFastScan = !bFastScan;
 
-                    if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])
+                    if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
                     {
                         // TSA2012 StartFrequency is stored divided by 10. Multiplying by 10 here,
                         // and dividing by 10 when writing back, keeps the whole calculation at
@@ -246,13 +246,13 @@ namespace TSA
                     {
                         int iDataArrayMaxLength = 0;
 
-                        if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])
+                        if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
                         {
                             // The lower bound of 1 keeps the upper limit passed below at 0 or
                             // more, even when no data has arrived yet.
                             iDataArrayMaxLength = Math.Max(DataArrayMaxLength, 1);
                         }
-                        else if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+                        else if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                         {
                             // On a VSA2017 the marker's range follows that model's point count
                             // rather than DataArrayMaxLength.
@@ -291,7 +291,7 @@ namespace TSA
                 }
                 else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.MarkerSecondFunctionButtons[6].ID)
                 {
-                    if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])
+                    if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
                     {
                         UInt64 StartFreq;
                         UInt64 CenterFreq;
@@ -319,7 +319,7 @@ namespace TSA
                         curTSADongle.TSA2012Para.Step = System.Convert.ToUInt32(Step);
                         curTSADongle.TSA2012Para.Points = Points;
                     }
-                    else if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+                    else if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                     {
                         // FrequencyArray holds values at a finer resolution than VSA2017
                         // CenterFrequency, so dividing by FrequencyResolutionRatio converts
@@ -391,9 +391,9 @@ namespace TSA
                     // sit at positions 0, 3, 6 and 9, so dividing by 3 gives delta marker index 0
                     // to 3; for example a low byte of 6 gives index 2. This only works while each
                     // delta marker takes three table slots.
-                    int iIndex = (iButtonID & 0xFF) / 3; //0xFF為把左方兩個byte去除剩最後一byte為數值，以下練習為轉換成點的數值換回array的index
+                    int iDeltaMarkerIndex = (iButtonID & 0xFF) / 3; //0xFF為把左方兩個byte去除剩最後一byte為數值，以下練習為轉換成點的數值換回array的index
 
-                    SpectrumAnalyzer.Marker.MarkFunction.DeltaMarkerOfSpectrumAnalyzer[iIndex].Enable = !SpectrumAnalyzer.Marker.MarkFunction.DeltaMarkerOfSpectrumAnalyzer[iIndex].Enable;
+                    SpectrumAnalyzer.Marker.MarkFunction.DeltaMarkerOfSpectrumAnalyzer[iDeltaMarkerIndex].Enable = !SpectrumAnalyzer.Marker.MarkFunction.DeltaMarkerOfSpectrumAnalyzer[iDeltaMarkerIndex].Enable;
 
                     bIsSecondFunctionDrawArea = true;
                     bIsMarksDrawArea = true;
@@ -456,29 +456,29 @@ namespace TSA
                         iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.LimitLineSecondFunctionButtons[4].ID
                     )
                 {
-                    string Display;
+                    string ResultMessage;
 
                     if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.LimitLineSecondFunctionButtons[2].ID)
                     {
-                        Display = Input_LimitLineArray(ref SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineUpperLimitSourceArray,
+                        ResultMessage = Input_LimitLineArray(ref SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineUpperLimitSourceArray,
                             ref SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineUpperLimitDestinationArray);
 
                         SpectrumAnalyzer.LimitLine.LimitLineFunction.Redraw_LimitLine(tchSpectralAnalysis.Series((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.UpperLimitTransparent),
                             SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines,
                             SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLineType.UpperLimit);
 
-                        Display_Message(Display);
+                        Display_Message(ResultMessage);
                     }
                     else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.LimitLineSecondFunctionButtons[4].ID)
                     {
-                        Display = Input_LimitLineArray(ref SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineLowerLimitSourceArray,
+                        ResultMessage = Input_LimitLineArray(ref SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineLowerLimitSourceArray,
                             ref SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines.LimitLineLowerLimitDestinationArray);
 
                         SpectrumAnalyzer.LimitLine.LimitLineFunction.Redraw_LimitLine(tchSpectralAnalysis.Series((int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.LowerLimitTransparent),
                             SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines,
                             SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLineType.LowerLimit);
 
-                        Display_Message(Display);
+                        Display_Message(ResultMessage);
                     }
                 }
                 else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.LimitLineSecondFunctionButtons[6].ID)
@@ -555,70 +555,70 @@ namespace TSA
                         iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017AnalogDemodulationSecondFunctionButtons[2].ID
                     )
                 {
-                    if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+                    if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                     {
                         // Starts as the Null mode. Pressing the button of the active mode toggles
                         // demodulation off, because the comparison below resets it to Null.
-                        byte bytValue = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.Null);
-                        DongleParameter.VSA2017.UpdatedFrequencyType enType = DongleParameter.VSA2017.UpdatedFrequencyType.StartFreq;
+                        byte bytDemodulationMode = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.Null);
+                        DongleParameter.VSA2017.UpdatedFrequencyType enUpdatedFrequencyType = DongleParameter.VSA2017.UpdatedFrequencyType.StartFreq;
                         if (iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017DigitalDemodulationSecondFunctionButtons[0].ID)
                         {
-                            bytValue = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.MSK);
+                            bytDemodulationMode = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.MSK);
 
                             curTSADongle.VSA2017Para.SamplesDividedBySymbol = DongleParameter.VSA2017.DefaultSamplesDividedBySymbolOfDigitalDemodulation;
                             curTSADongle.VSA2017Para.SymbolRate = DongleParameter.VSA2017.DefaultSampleRateOfDigitalDemodulation;
                         }
                         else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017DigitalDemodulationSecondFunctionButtons[1].ID)
                         {
-                            bytValue = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.GMSK);
+                            bytDemodulationMode = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.GMSK);
 
                             curTSADongle.VSA2017Para.SamplesDividedBySymbol = DongleParameter.VSA2017.DefaultSamplesDividedBySymbolOfDigitalDemodulation;
                             curTSADongle.VSA2017Para.SymbolRate = DongleParameter.VSA2017.DefaultSampleRateOfDigitalDemodulation;
                         }
                         else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017PhaseDemodulationSecondFunctionButtons[0].ID)
                         {
-                            bytValue = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.BPSK);
+                            bytDemodulationMode = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.BPSK);
 
                             curTSADongle.VSA2017Para.SamplesDividedBySymbol = DongleParameter.VSA2017.DefaultSamplesDividedBySymbolOfDigitalDemodulation;
                             curTSADongle.VSA2017Para.SymbolRate = DongleParameter.VSA2017.DefaultSampleRateOfDigitalDemodulation;
                         }
                         else if (iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017PhaseDemodulationSecondFunctionButtons[1].ID)
                         {
-                            bytValue = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.QPSK);
+                            bytDemodulationMode = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.QPSK);
 
                             curTSADongle.VSA2017Para.SamplesDividedBySymbol = DongleParameter.VSA2017.DefaultSamplesDividedBySymbolOfDigitalDemodulation;
                             curTSADongle.VSA2017Para.SymbolRate = DongleParameter.VSA2017.DefaultSampleRateOfDigitalDemodulation;
                         }
                         else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017PhaseDemodulationSecondFunctionButtons[2].ID)
                         {
-                            bytValue = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode._8PSK);
+                            bytDemodulationMode = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode._8PSK);
 
                             curTSADongle.VSA2017Para.SamplesDividedBySymbol = DongleParameter.VSA2017.DefaultSamplesDividedBySymbolOfDigitalDemodulation;
                             curTSADongle.VSA2017Para.SymbolRate = DongleParameter.VSA2017.DefaultSampleRateOfDigitalDemodulation;
                         }
                         else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017AnalogDemodulationSecondFunctionButtons[0].ID)
                         {
-                            bytValue = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.AM);
+                            bytDemodulationMode = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.AM);
 
                             curTSADongle.VSA2017Para.SamplesDividedBySymbol = DongleParameter.VSA2017.DefaultSamplesDividedBySymbolOfAnalogDemodulation;
                             curTSADongle.VSA2017Para.SymbolRate = DongleParameter.VSA2017.DefaultSampleRateOfAnalogDemodulation;
 
                             // AM and FM update through the centre frequency; every other mode,
                             // including PM, goes through the start frequency.
-                            enType = DongleParameter.VSA2017.UpdatedFrequencyType.CenterFreq;
+                            enUpdatedFrequencyType = DongleParameter.VSA2017.UpdatedFrequencyType.CenterFreq;
                         }
                         else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017AnalogDemodulationSecondFunctionButtons[1].ID)
                         {
-                            bytValue = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.FM);
+                            bytDemodulationMode = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.FM);
 
                             curTSADongle.VSA2017Para.SamplesDividedBySymbol = DongleParameter.VSA2017.DefaultSamplesDividedBySymbolOfAnalogDemodulation;
                             curTSADongle.VSA2017Para.SymbolRate = DongleParameter.VSA2017.DefaultSampleRateOfAnalogDemodulation;
 
-                            enType = DongleParameter.VSA2017.UpdatedFrequencyType.CenterFreq;
+                            enUpdatedFrequencyType = DongleParameter.VSA2017.UpdatedFrequencyType.CenterFreq;
                         }
                         else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017AnalogDemodulationSecondFunctionButtons[2].ID)
                         {
-                            bytValue = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.PM);
+                            bytDemodulationMode = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.PM);
 
                             curTSADongle.VSA2017Para.SamplesDividedBySymbol = DongleParameter.VSA2017.DefaultSamplesDividedBySymbolOfAnalogDemodulation;
                             curTSADongle.VSA2017Para.SymbolRate = DongleParameter.VSA2017.DefaultSampleRateOfAnalogDemodulation;
@@ -628,9 +628,9 @@ namespace TSA
 
                         // Only when the mode changes does the start frequency take the current
                         // centre, so a mode based on the start frequency begins at the carrier.
-                        if(bytValue != curTSADongle.VSA2017Para.DemodulationMode)
+                        if(bytDemodulationMode != curTSADongle.VSA2017Para.DemodulationMode)
                         {
-                            curTSADongle.VSA2017Para.DemodulationMode = bytValue;
+                            curTSADongle.VSA2017Para.DemodulationMode = bytDemodulationMode;
 
                             if (iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017DigitalDemodulationSecondFunctionButtons[0].ID)
                             {
@@ -662,7 +662,7 @@ namespace TSA
                             curTSADongle.VSA2017Para.DemodulationMode = Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.Null);
                         }
 
-                        DongleParameter.VSA2017.Set_Parameter_from_Frequency(ref curTSADongle, enType);
+                        DongleParameter.VSA2017.Set_Parameter_from_Frequency(ref curTSADongle, enUpdatedFrequencyType);
 
                         // Every mode change resets to the first demodulation chart and shows the
                         // IQ diagram.
@@ -681,7 +681,7 @@ namespace TSA
                 //TSA2017 TRIGGER
                 else if(iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017TriggerSecondFunctionButtons[0].ID)
                 {
-                    if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+                    if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                     {
                         curTSADongle.VSA2017Para.TriggerIsOn = !curTSADongle.VSA2017Para.TriggerIsOn;
                         
@@ -752,11 +752,11 @@ namespace TSA
                     PresetFilesOption.DeltaMarker = SpectrumAnalyzer.Marker.MarkFunction.DeltaMarkerOfSpectrumAnalyzer;
                     PresetFilesOption.LimitLine = SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines;
 
-                    int iRead = PresetFiles.LoadPresetFiles.General.Read_Preset_File(Path, ref PresetFilesOption);
+                    int iFilesRead = PresetFiles.LoadPresetFiles.General.Read_Preset_File(Path, ref PresetFilesOption);
 
                     Set_After_Preset();
 
-                    Display_Message("Loaded " + iRead + " file(s) successfully!");
+                    Display_Message("Loaded " + iFilesRead + " file(s) successfully!");
                     
                     bIsAfterPreset = true;
                     bIsStillCommand = true;
@@ -773,11 +773,11 @@ namespace TSA
                         PresetFilesOption.DeltaMarker = SpectrumAnalyzer.Marker.MarkFunction.DeltaMarkerOfSpectrumAnalyzer;
                         PresetFilesOption.LimitLine = SpectrumAnalyzer.LimitLine.LimitLineFunction.LimitLines;
 
-                        int iRead = PresetFiles.LoadPresetFiles.General.Read_Preset_File(FolderPath, ref PresetFilesOption);
+                        int iFilesRead = PresetFiles.LoadPresetFiles.General.Read_Preset_File(FolderPath, ref PresetFilesOption);
 
                         Set_After_Preset();
 
-                        Display_Message("Loaded " + iRead + " file(s) successfully!");
+                        Display_Message("Loaded " + iFilesRead + " file(s) successfully!");
 
                         bIsAfterPreset = true;
                         bIsStillCommand = true;
@@ -787,11 +787,11 @@ namespace TSA
                 {
                     New_Dongle_Initialize();
 
-                    if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+                    if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                     {
                         DongleParameter.VSA2017.Set_Default_Value(ref curTSADongle, curTSADongle.USBDongleInfo);
                     }
-                    else if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])
+                    else if(SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
                     {
                         DongleParameter.TSA2012.Set_Default_Value(ref curTSADongle, curTSADongle.USBDongleInfo);
                     }
@@ -1141,7 +1141,7 @@ namespace TSA
                     iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017DetectorTypeSecondFunctionButtons[3].ID ||
                     iButtonID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017DetectorTypeSecondFunctionButtons[4].ID)
                 {
-                    if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
+                    if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongle.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
                     {
                         // Masking with 0x8FFF clears bits 12 to 14, which hold the detector code,
                         // before the new code is ORed in; without it, codes would mix (0x1000 |

@@ -27,7 +27,7 @@ namespace TSA
                 // matching neither entry refreshes nothing.
                 if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongleCopied.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])        //2012P
                 {
-                    ulong tempStartFrequency, tempCenterFrequency, tempResolution, tempSpan;
+                    ulong tempStartFrequency, tempCenterFrequency, tempStopFrequency, tempSpan;
                     ulong tempStep;
                     uint tempPoints;
                     // Convert.ToUInt64 throws OverflowException for a negative value and rounds a
@@ -35,14 +35,14 @@ namespace TSA
                     // stored 8800 becomes 88000.
                     tempStartFrequency = Convert.ToUInt64(curTSADongleCopied.TSA2012Para.StartFrequency) * 10;
                     // Values passed by ref must be assigned first. Calculate_Frequency therefore
-                    // receives 0, 0 and UInt64.MaxValue as the starting center, resolution and
+                    // receives 0, 0 and UInt64.MaxValue as the starting center, stop and
                     // span.
                     tempCenterFrequency = 0;
-                    tempResolution = 0;
+                    tempStopFrequency = 0;
                     tempSpan = UInt64.MaxValue;
                     tempStep = Convert.ToUInt64(curTSADongleCopied.TSA2012Para.Step);
                     tempPoints = curTSADongleCopied.TSA2012Para.Points;
-                    DongleParameter.TSA2012.Calculate_Frequency(ref tempStartFrequency, ref tempResolution,
+                    DongleParameter.TSA2012.Calculate_Frequency(ref tempStartFrequency, ref tempStopFrequency,
                                           ref tempCenterFrequency, ref tempSpan, ref tempStep, ref tempPoints,
                                           DongleParameter.TSA2012.FrequencyBand);
                     object[] text = new object[CustomizeButtons.SecondFunctionButtonsDefine.TSA2012FrequencySecondFunctionButtons.Length];
@@ -50,7 +50,7 @@ namespace TSA
                     // the definition array is passed as null and false.
                     text[0] = tempCenterFrequency;
                     text[1] = tempStartFrequency;
-                    text[2] = tempResolution;
+                    text[2] = tempStopFrequency;
                     bool[] enable = new bool[CustomizeButtons.SecondFunctionButtonsDefine.TSA2012FrequencySecondFunctionButtons.Length];
                     enable[0] = true;
                     enable[1] = true;
@@ -80,17 +80,17 @@ namespace TSA
                 DongleParameter.TSADongleInfo curTSADongleCopied = curTSADongle;
                 if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongleCopied.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])        //2012P
                 {
-                    ulong tempStartFrequency, tempCenterFrequency, tempResolution, tempSpan;
+                    ulong tempStartFrequency, tempStopFrequency, tempCenterFrequency, tempSpan;
                     ulong tempStep;
                     uint tempPoints;
                     tempStartFrequency = Convert.ToUInt64(curTSADongleCopied.TSA2012Para.StartFrequency) * 10;
+                    tempStopFrequency = 0;
                     tempCenterFrequency = 0;
-                    tempResolution = 0;
                     tempSpan = UInt64.MaxValue;
                     tempStep = Convert.ToUInt64(curTSADongleCopied.TSA2012Para.Step);
                     tempPoints = curTSADongleCopied.TSA2012Para.Points;
-                    DongleParameter.TSA2012.Calculate_Frequency(ref tempStartFrequency, ref tempCenterFrequency,
-                                          ref tempResolution, ref tempSpan, ref tempStep, ref tempPoints,
+                    DongleParameter.TSA2012.Calculate_Frequency(ref tempStartFrequency, ref tempStopFrequency,
+                                          ref tempCenterFrequency, ref tempSpan, ref tempStep, ref tempPoints,
                                           DongleParameter.TSA2012.FrequencyBand);
                     object[] text = new object[CustomizeButtons.SecondFunctionButtonsDefine.TSA2012SpanSecondFunctionButtons.Length];
                     text[0] = tempSpan;
@@ -106,18 +106,18 @@ namespace TSA
                     // The frequency type is passed as a string, while the other entries are passed
                     // as their raw values.
                     text[1] = Convert.ToString(DongleParameter.VSA2017.Return_Updated_Frequency_Type(curTSADongleCopied));
-                    bool[] enable3 = new bool[CustomizeButtons.SecondFunctionButtonsDefine.VSA2017SpanSecondFunctionButtons.Length];
-                    enable3[0] = true;
+                    bool[] enable = new bool[CustomizeButtons.SecondFunctionButtonsDefine.VSA2017SpanSecondFunctionButtons.Length];
+                    enable[0] = true;
                     if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongleCopied.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])
-                        enable3[0] = DongleParameter.VSA2017.CanModifySpanOrNot(curTSADongleCopied);
+                        enable[0] = DongleParameter.VSA2017.CanModifySpanOrNot(curTSADongleCopied);
                     // The second button is enabled exactly when the span can be modified.
-                    enable3[1] = enable3[0];
-                    enable3[2] = true;
+                    enable[1] = enable[0];
+                    enable[2] = true;
                     // The fourth button is always passed as disabled, and only the first two text
                     // entries are filled.
-                    enable3[3] = false;
+                    enable[3] = false;
                     CustomizeButtons.SecondFunctionButtons.Return_Second_Function_Button_Text(btnSecondFunction,
-                    CustomizeButtons.SecondFunctionButtonsDefine.VSA2017SpanSecondFunctionButtons, text, enable3);
+                    CustomizeButtons.SecondFunctionButtonsDefine.VSA2017SpanSecondFunctionButtons, text, enable);
                 }
             }  
 
@@ -130,25 +130,25 @@ namespace TSA
                 DongleParameter.TSADongleInfo curTSADongleCopied = curTSADongle;
                 if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongleCopied.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[0])        //2012P
                 {
-                    ulong tempStartFrequency, tempCenterFrequency, tempResolution, tempSpan;
+                    ulong tempStartFrequency, tempCenterFrequency, tempStopFrequency, tempSpan;
                     ulong tempStep;
                     uint tempPoints;
                     tempStartFrequency = Convert.ToUInt64(curTSADongleCopied.TSA2012Para.StartFrequency) * 10;
                     tempCenterFrequency = 0;
-                    tempResolution = 0;
+                    tempStopFrequency = 0;
                     tempSpan = UInt64.MaxValue;
                     tempStep = Convert.ToUInt64(curTSADongleCopied.TSA2012Para.Step);
                     tempPoints = curTSADongleCopied.TSA2012Para.Points;
-                    DongleParameter.TSA2012.Calculate_Frequency(ref tempStartFrequency, ref tempResolution,
+                    DongleParameter.TSA2012.Calculate_Frequency(ref tempStartFrequency, ref tempStopFrequency,
                                           ref tempCenterFrequency, ref tempSpan, ref tempStep, ref tempPoints,
                                           DongleParameter.TSA2012.FrequencyBand);
                     // This runs after Calculate_Frequency because it uses tempCenterFrequency as
                     // that call left it. Placed before the call, it would see the initial 0.
                     double tempAntennaFactor = curTSADongleCopied.TSA2012Para.AntennaFactor;
-                    // The cable factor starts at Double.MaxValue and is passed by ref, so text[3]
+                    // The antenna gain starts at Double.MaxValue and is passed by ref, so text[3]
                     // shows whatever Calculate_Antenna_Parameter leaves in it.
-                    double tempCableFactor = Double.MaxValue;
-                    Unit.UnitConversion.Calculate_Antenna_Parameter(ref tempAntennaFactor,ref tempCableFactor,
+                    double tempAntennaGain = Double.MaxValue;
+                    Unit.UnitConversion.Calculate_Antenna_Parameter(ref tempAntennaFactor,ref tempAntennaGain,
                                                                     tempCenterFrequency);
                     object[] text = new object[CustomizeButtons.SecondFunctionButtonsDefine.TSA2012AmplitudeSecondFunctionButtons.Length];
                     // Amplitude is an index into AmplitudeArray. Math.Round rounds half to even,
@@ -156,7 +156,7 @@ namespace TSA
                     text[0] = Convert.ToString(Math.Round(DongleParameter.TSA2012.AmplitudeArray[curTSADongleCopied.TSA2012Para.Amplitude],2));
                     text[1] = Unit.UnitConversion.AmplitudeUnit[curTSADongleCopied.TSA2012Para.AmplitudeUnitIndex];
                     text[2] = tempAntennaFactor;
-                    text[3] = tempCableFactor;
+                    text[3] = tempAntennaGain;
                     // Convert.ToInt32 of a bool gives 0 for false and 1 for true, so
                     // SwitchStatusText needs at least two entries. Every switch text in this
                     // method uses the same pattern.
@@ -173,10 +173,10 @@ namespace TSA
                 else if (SpectrumAnalyzer.Model.Return_Product_Name(curTSADongleCopied.USBDongleInfo.SerialNumber) == SpectrumAnalyzer.Model.ProductName[1])        //2017S
                 {
                     double tempAntennaFactor = curTSADongleCopied.VSA2017Para.AntennaFactor;
-                    double tempCableFactor = Double.MaxValue;
+                    double tempAntennaGain = Double.MaxValue;
                     // The 2017S passes its stored center frequency directly, with no
                     // recalculation.
-                    Unit.UnitConversion.Calculate_Antenna_Parameter(ref tempAntennaFactor, ref tempCableFactor,
+                    Unit.UnitConversion.Calculate_Antenna_Parameter(ref tempAntennaFactor, ref tempAntennaGain,
                                                                     curTSADongleCopied.VSA2017Para.CenterFrequency);
                     object[] text = new object[CustomizeButtons.SecondFunctionButtonsDefine.VSA2017AmplitudeSecondFunctionButtons.Length];
                     // The displayed amplitude is the stored value plus the unit offset, so -30
@@ -184,10 +184,10 @@ namespace TSA
                     text[0] = curTSADongleCopied.VSA2017Para.Amplitude + curTSADongleCopied.VSA2017Para.AdditionalValueForUnit;
                     text[1] = Unit.UnitConversion.AmplitudeUnit[curTSADongleCopied.VSA2017Para.AmplitudeUnitIndex];
                     text[2] = tempAntennaFactor;
-                    text[3] = tempCableFactor;
+                    text[3] = tempAntennaGain;
                     // This shows the first entry of the spectral-analysis left axis increment,
                     // whichever chart is active.
-                    text[4] = LeftAxisIncrementOfSpectralAnalysis[0];
+                    text[4] = LeftAxisIncrementOfSpectralAnalysis[(int)Constant.SpectralAnalysisChartType.Spectrum];
                     bool[] enable = new bool[CustomizeButtons.SecondFunctionButtonsDefine.VSA2017AmplitudeSecondFunctionButtons.Length];
                     enable[0] = true;
                     enable[1] = true;
@@ -298,17 +298,17 @@ namespace TSA
                             text[i] = CustomizeButtons.AllButtons.SwitchStatusText[0];
                         }
                     }
-                    bool[] enable4 = new bool[CustomizeButtons.SecondFunctionButtonsDefine.VSA2017DetectorTypeSecondFunctionButtons.Length];
+                    bool[] enable = new bool[CustomizeButtons.SecondFunctionButtonsDefine.VSA2017DetectorTypeSecondFunctionButtons.Length];
                     // These five checks are tied to button positions 0 to 4 in the fixed order
                     // Sample, Average, Max, Min, Normal. The definition array must keep that
                     // order.
-                    enable4[0] = DongleParameter.VSA2017.CanModifyDetectorTypeOrNot(curTSADongleCopied , DongleParameter.VSA2017.DetectorType.Sample);
-                    enable4[1] = DongleParameter.VSA2017.CanModifyDetectorTypeOrNot(curTSADongleCopied , DongleParameter.VSA2017.DetectorType.Average);
-                    enable4[2] = DongleParameter.VSA2017.CanModifyDetectorTypeOrNot(curTSADongleCopied , DongleParameter.VSA2017.DetectorType.Max);
-                    enable4[3] = DongleParameter.VSA2017.CanModifyDetectorTypeOrNot(curTSADongleCopied , DongleParameter.VSA2017.DetectorType.Min);
-                    enable4[4] = DongleParameter.VSA2017.CanModifyDetectorTypeOrNot(curTSADongleCopied , DongleParameter.VSA2017.DetectorType.Normal);
+                    enable[0] = DongleParameter.VSA2017.CanModifyDetectorTypeOrNot(curTSADongleCopied , DongleParameter.VSA2017.DetectorType.Sample);
+                    enable[1] = DongleParameter.VSA2017.CanModifyDetectorTypeOrNot(curTSADongleCopied , DongleParameter.VSA2017.DetectorType.Average);
+                    enable[2] = DongleParameter.VSA2017.CanModifyDetectorTypeOrNot(curTSADongleCopied , DongleParameter.VSA2017.DetectorType.Max);
+                    enable[3] = DongleParameter.VSA2017.CanModifyDetectorTypeOrNot(curTSADongleCopied , DongleParameter.VSA2017.DetectorType.Min);
+                    enable[4] = DongleParameter.VSA2017.CanModifyDetectorTypeOrNot(curTSADongleCopied , DongleParameter.VSA2017.DetectorType.Normal);
                     CustomizeButtons.SecondFunctionButtons.Return_Second_Function_Button_Text(btnSecondFunction,
-                    CustomizeButtons.SecondFunctionButtonsDefine.VSA2017DetectorTypeSecondFunctionButtons, text, enable4);
+                    CustomizeButtons.SecondFunctionButtonsDefine.VSA2017DetectorTypeSecondFunctionButtons, text, enable);
                 }
             }
 
@@ -688,13 +688,13 @@ namespace TSA
                     || curTSADongleCopied.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.PM)
                     || curTSADongleCopied.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.FM))
                 {
-                    Array type = Enum.GetValues(typeof(Constant.AnalogDemodulationChartType));
+                    Array chartTypes = Enum.GetValues(typeof(Constant.AnalogDemodulationChartType));
                     object[] text = new object[CustomizeButtons.SecondFunctionButtonsDefine.VSA2017AnalogDemodulationSetupSecondFunctionButtons.Length];
                     // Enum.GetValues returns the values sorted by the unsigned magnitude of their
                     // underlying values, not in declaration order. CurrentChartIndexOfDemodulation
                     // is therefore a position in that sorted array. An index at or past its length
                     // throws IndexOutOfRangeException.
-                    text[0] = type.GetValue(curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation).ToString();
+                    text[0] = chartTypes.GetValue(curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation).ToString();
                     text[1] = curTSADongleCopied.VSA2017Para.StartFrequency;
                     text[2] = curTSADongleCopied.VSA2017Para.CenterFrequency;
                     text[3] = CustomizeButtons.AllButtons.SwitchStatusText[Convert.ToInt32(curTSADongleCopied.VSA2017Para.AutoPhaseShift)];
@@ -736,11 +736,11 @@ namespace TSA
                     || curTSADongleCopied.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.GMSK)
                     || curTSADongleCopied.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.MSK))
                 {
-                    Array type = Enum.GetValues(typeof(Constant.DigitalDemodulationChartType));
+                    Array chartTypes = Enum.GetValues(typeof(Constant.DigitalDemodulationChartType));
                     object[] text = new object[CustomizeButtons.SecondFunctionButtonsDefine.VSA2017DigitalDemodulationSetupSecondFunctionButtons.Length];
                     // Same indexing as the analog case, but into DigitalDemodulationChartType. A
                     // chart index that is valid for one enum may be out of range for the other.
-                    text[0] = type.GetValue(curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation).ToString();
+                    text[0] = chartTypes.GetValue(curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation).ToString();
                     text[1] = curTSADongleCopied.VSA2017Para.StartFrequency;
                     text[2] = curTSADongleCopied.VSA2017Para.CenterFrequency;
                     text[3] = CustomizeButtons.AllButtons.SwitchStatusText[Convert.ToInt32(curTSADongleCopied.VSA2017Para.AutoPhaseShift)];
@@ -894,16 +894,16 @@ namespace TSA
                 object[] text = new object[CustomizeButtons.SecondFunctionButtonsDefine.TSA2012AdapterSecondFunctionButtons.Length];
                 text[0] = CustomizeButtons.AllButtons.SwitchStatusText[Convert.ToInt32(bRemote)];
                 text[1] = serialPort.PortName;
-                bool[] enable5 = new bool[CustomizeButtons.SecondFunctionButtonsDefine.TSA2012AdapterSecondFunctionButtons.Length];
-                enable5[0] = true;
+                bool[] enable = new bool[CustomizeButtons.SecondFunctionButtonsDefine.TSA2012AdapterSecondFunctionButtons.Length];
+                enable[0] = true;
                 // Buttons 1 to 4 follow bRemote, so they can be edited only while the remote
                 // switch is on.
-                enable5[1] = bRemote;
-                enable5[2] = bRemote;
-                enable5[3] = bRemote;
-                enable5[4] = bRemote;
+                enable[1] = bRemote;
+                enable[2] = bRemote;
+                enable[3] = bRemote;
+                enable[4] = bRemote;
                 CustomizeButtons.SecondFunctionButtons.Return_Second_Function_Button_Text(btnSecondFunction,
-                CustomizeButtons.SecondFunctionButtonsDefine.TSA2012AdapterSecondFunctionButtons, text, enable5);
+                CustomizeButtons.SecondFunctionButtonsDefine.TSA2012AdapterSecondFunctionButtons, text, enable);
             }
 
             #endregion
@@ -920,9 +920,9 @@ namespace TSA
                     || curTSADongleCopied.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.PM)
                     || curTSADongleCopied.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.FM))
                 {
-                    Array type = Enum.GetValues(typeof(Constant.AnalogDemodulationChartType));
+                    Array chartTypes = Enum.GetValues(typeof(Constant.AnalogDemodulationChartType));
                     object[] text = new object[CustomizeButtons.SecondFunctionButtonsDefine.VSA2017SetAxisSecondFunctionButtons.Length];
-                    text[0] = type.GetValue(curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation).ToString();
+                    text[0] = chartTypes.GetValue(curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation).ToString();
                     // Axis settings are kept per chart. The analog and digital arrays are
                     // separate, and both are indexed by CurrentChartIndexOfDemodulation, which
                     // must be in range for each.
@@ -950,9 +950,9 @@ namespace TSA
                     || curTSADongleCopied.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.GMSK)
                     || curTSADongleCopied.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.MSK))
                 {
-                    Array type = Enum.GetValues(typeof(Constant.DigitalDemodulationChartType));
+                    Array chartTypes = Enum.GetValues(typeof(Constant.DigitalDemodulationChartType));
                     object[] text = new object[CustomizeButtons.SecondFunctionButtonsDefine.VSA2017SetAxisSecondFunctionButtons.Length];
-                    text[0] = type.GetValue(curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation).ToString();
+                    text[0] = chartTypes.GetValue(curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation).ToString();
                     text[1] = LeftAxisMaxValueOfDigitalDemodulation[curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation];
                     text[2] = LeftAxisIncrementOfDigitalDemodulation[curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation];
                     text[3] = LeftAxisGridPenCountOfDigitalDemodulation[curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation];
@@ -968,7 +968,7 @@ namespace TSA
                         enable[3] = true;
                         // Bottom axis buttons 4 to 6 are enabled only for chart index 4. Every
                         // other digital chart keeps them disabled.
-                        if (curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation == 4)
+                        if (curTSADongleCopied.VSA2017Para.CurrentChartIndexOfDemodulation == (int)DigitalDemodulationData.Constellation)
                         {
                             enable[4] = true;
                             enable[5] = true;

@@ -185,24 +185,24 @@ namespace TSA
                     curTSADongle.VSA2017Para.CurrentChartIndexOfDemodulation = Convert.ToByte(cboInput.SelectedIndex);
                     if (curTSADongle.VSA2017Para.DemodulationMode != Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.Null))
                     {
-                        AxTeeChart.AxTChart ch = null ;
+                        AxTeeChart.AxTChart demodulationChart = null ;
                         if (nID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017DigitalDemodulationSetupSecondFunctionButtons[0].ID)
                         {
-                            ch = Get_Digital_Demodulation_Chart(curTSADongle.VSA2017Para.CurrentChartIndexOfDemodulation);
+                            demodulationChart = Get_Digital_Demodulation_Chart(curTSADongle.VSA2017Para.CurrentChartIndexOfDemodulation);
                         }
                         else if (nID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017AnalogDemodulationSetupSecondFunctionButtons[0].ID)
                         {
-                            ch = Get_Analog_Demodulation_Chart(curTSADongle.VSA2017Para.CurrentChartIndexOfDemodulation);
+                            demodulationChart = Get_Analog_Demodulation_Chart(curTSADongle.VSA2017Para.CurrentChartIndexOfDemodulation);
                         }
                         else if (nID == CustomizeButtons.SecondFunctionButtonsDefine.VSA2017SetAxisSecondFunctionButtons[0].ID)
                         {
                             if (curTSADongle.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.AM) || curTSADongle.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.PM) || curTSADongle.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.FM))
                             {
-                                ch = Get_Analog_Demodulation_Chart(curTSADongle.VSA2017Para.CurrentChartIndexOfDemodulation);
+                                demodulationChart = Get_Analog_Demodulation_Chart(curTSADongle.VSA2017Para.CurrentChartIndexOfDemodulation);
                             }
                             else if (curTSADongle.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.BPSK) || curTSADongle.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.QPSK) || curTSADongle.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode._8PSK) || curTSADongle.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.GMSK) || curTSADongle.VSA2017Para.DemodulationMode == Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.MSK))
                             {
-                                ch = Get_Digital_Demodulation_Chart(curTSADongle.VSA2017Para.CurrentChartIndexOfDemodulation);
+                                demodulationChart = Get_Digital_Demodulation_Chart(curTSADongle.VSA2017Para.CurrentChartIndexOfDemodulation);
                             }
                         }
                         
@@ -211,12 +211,12 @@ namespace TSA
                         Set_Demodulation_Series_Active_Flag(Convert.ToUInt16(Math.Pow(2, curTSADongle.VSA2017Para.CurrentChartIndexOfDemodulation)));
                         Set_Demodulation_Series_Active();
 
-                        // ch stays null when no chart matches the mode, and then nothing is
+                        // demodulationChart stays null when no chart matches the mode, and then nothing is
                         // brought to the front.
-                        if (ch != null)
+                        if (demodulationChart != null)
                         {
-                            ch.Parent.BringToFront();
-                            ch.BringToFront();                            
+                            demodulationChart.Parent.BringToFront();
+                            demodulationChart.BringToFront();                            
                         }
                     }
                     bHidden = true;

@@ -23,24 +23,24 @@ namespace TSA
 			this.lblDeviceStatus[0].Text = Model.DeviceStatus[0];
 			this.lblDeviceName[0].Text = Model.Return_Device_Model(((System.Windows.Forms.ComboBox)sender).Text);
 			this.lblSummary.Text = Model.Return_Product_Description(((System.Windows.Forms.ComboBox)sender).Text);
-			int num = this.Return_TSADongle_SelectedIndex(((System.Windows.Forms.ComboBox)sender).Text);
-			this.curTSADongle = this.TSADongle[num];
+			int dongleIndex = this.Return_TSADongle_SelectedIndex(((System.Windows.Forms.ComboBox)sender).Text);
+			this.curTSADongle = this.TSADongle[dongleIndex];
 			this.New_Dongle_Initialize();
 			string dongleInitPath = SystemFolder.FoldersOperation.Get_SubDirectory_Path(string.Empty, this.curTSADongle);
 			GlobalSettingsFile.Function.Read_Global_Settings_File(SystemFolder.FoldersOperation.SettingsFolderPath + SystemFolder.FoldersOperation.PresetFolderPath + dongleInitPath, ref this.bLastSetting);
-			int num2 = 0;
+			int presetSubFolderIndex = 0;
 			if (this.bLastSetting)
 			{
 				// If the global settings request it, presets load from the last-setting subfolder
 				// at index 6; otherwise they load from index 0.
-				num2 = 6;
+				presetSubFolderIndex = 6;
 			}
 			PresetFiles.PresetFilesOption option = new PresetFiles.PresetFilesOption();
 			option.TSADongle = this.curTSADongle;
 			option.Marker = MarkFunction.MarkerOfSpectrumAnalyzer;
 			option.DeltaMarker = MarkFunction.DeltaMarkerOfSpectrumAnalyzer;
 			option.LimitLine = LimitLineFunction.LimitLines;
-			PresetFiles.LoadPresetFiles.General.Read_Preset_File(SystemFolder.FoldersOperation.SettingsFolderPath + SystemFolder.FoldersOperation.PresetFolderPath + dongleInitPath + SystemFolder.FoldersOperation.PresetSubFolderPath[num2], ref option);
+			PresetFiles.LoadPresetFiles.General.Read_Preset_File(SystemFolder.FoldersOperation.SettingsFolderPath + SystemFolder.FoldersOperation.PresetFolderPath + dongleInitPath + SystemFolder.FoldersOperation.PresetSubFolderPath[presetSubFolderIndex], ref option);
 			this.Set_After_Preset();
 			if (Model.Return_Product_Name(((System.Windows.Forms.ComboBox)sender).Text) == Model.ProductName[0])
 			{
@@ -92,7 +92,7 @@ namespace TSA
 					// Header bytes 14 and 15 hold the payload length little-endian; e.g. 400 tx
 					// points give 1600 bytes, sent as 0x40 then 0x06. Once that matches, the
 					// payload is not inspected here.
-					if (_dataLength != Convert.ToUInt16((int)_rxBuffer[_offset + 14] + (int)_rxBuffer[_offset + 15] * 256))
+					if (_dataLength != Convert.ToUInt16(_rxBuffer[_offset + 14] + _rxBuffer[_offset + 15] * 256))
 					{
 						return false;
 					}
@@ -104,7 +104,7 @@ namespace TSA
 		public void Run_TSA2017_Capture_IQ_Thread()
 		{
 			this.bCaptureIQThread = true;
-			int num = 0;
+			int bytesRead = 0;
 			Win32.OVERLAPPED lpOverlap = default(Win32.OVERLAPPED);
 			// The handles are freed first because this method runs again each time the capture
 			// thread restarts after a command.
@@ -129,37 +129,37 @@ namespace TSA
 			this.pIPointObject = this.hIPointObject.AddrOfPinnedObject();
 			this.hQPointObject = GCHandle.Alloc(this.qPhaseShiftPoint, GCHandleType.Pinned);
 			this.pQPointObject = this.hQPointObject.AddrOfPinnedObject();
-			int num2 = 0;
+			int packetOffset = 0;
 			ushort ptlTxPoints = this.curTSADongle.VSA2017Para.ptlTxPoints;
 			double referenceValue = this.curTSADongle.VSA2017Para.ReferenceValue;
 			bool reverseFrequencyOfFFT = this.curTSADongle.VSA2017Para.ReverseFrequencyOfFFT;
 			byte demodulationMode = this.curTSADongle.VSA2017Para.DemodulationMode;
 			// Each packet is a 16-byte header plus 4 bytes per point, so 400 points read as 1616
 			// bytes. The length check and the ring offset both rely on this size.
-			int nSize = (int)(this.curTSADongle.VSA2017Para.ptlTxPoints * 4 + 16);
+			int nSize = this.curTSADongle.VSA2017Para.ptlTxPoints * 4 + 16;
 			ushort dataLength = System.Convert.ToUInt16(this.curTSADongle.VSA2017Para.ptlTxPoints * 4);
 			do
 			{
-				// Each read lands at offset num2 inside the pinned rxBuffer, so the buffer must
+				// Each read lands at offset packetOffset inside the pinned rxBuffer, so the buffer must
 				// hold nSize times RxBufferTotal bytes. A short read is silently dropped and the
 				// same slot is read again.
-				Win32.Kernel.ReadFile(this.curTSADongle.USBDongleInfo.DeviceHandle, this.pRxDataBufferObject + num2, nSize, ref num, ref lpOverlap);
-				if (num == nSize)
+				Win32.Kernel.ReadFile(this.curTSADongle.USBDongleInfo.DeviceHandle, this.pRxDataBufferObject + packetOffset, nSize, ref bytesRead, ref lpOverlap);
+				if (bytesRead == nSize)
 				{
-					if (this.Is_Correct_Packet(num2, nSize, this.rxBuffer, dataLength))
+					if (this.Is_Correct_Packet(packetOffset, nSize, this.rxBuffer, dataLength))
 					{
 						System.Console.WriteLine(string.Concat(new object[]
 						{
 							"*",
-							this.rxBuffer[num2 + 12],
+							this.rxBuffer[packetOffset + 12],
 							" Addr:",
-							num2
+							packetOffset
 						}));
-						int num3 = (int)this.rxBuffer[num2 + 13];
-						int num4 = num2 + 16;
-						for (int i = 0; i < (int)ptlTxPoints; i++)
+						int payloadType = this.rxBuffer[packetOffset + 13];
+						int payloadOffset = packetOffset + 16;
+						for (int i = 0; i < ptlTxPoints; i++)
 						{
-							if (num3 == 1)
+							if (payloadType == 1)
 							{
 								// In single-scan mode (ScanMode not 0), data is processed only
 								// while SingleScanSwitchOn is set. That flag is cleared below once
@@ -169,29 +169,29 @@ namespace TSA
 									// Spectrum mode sends each point as a 32-bit little-endian
 									// power value, so 10*log10 gives dB. A zero value gives
 									// negative infinity, which flows into the traces unchanged.
-									double num5 = 10.0 * System.Math.Log10(unchecked((double)(this.rxBuffer[i * 4 + num4] + (int)this.rxBuffer[i * 4 + 1 + num4] * 256 + (int)this.rxBuffer[i * 4 + 2 + num4] * 256 * 256 + (int)this.rxBuffer[i * 4 + 3 + num4] * 256 * 256 * 256))) - referenceValue + this.curTSADongle.VSA2017Para.AmplitudeOffset;
-									if (this.SpectralAnalysisNormalSeriesActiveFlag[8])
+									double amplitude = 10.0 * System.Math.Log10(unchecked((double)(this.rxBuffer[i * 4 + payloadOffset] + this.rxBuffer[i * 4 + 1 + payloadOffset] * 256 + this.rxBuffer[i * 4 + 2 + payloadOffset] * 256 * 256 + this.rxBuffer[i * 4 + 3 + payloadOffset] * 256 * 256 * 256))) - referenceValue + this.curTSADongle.VSA2017Para.AmplitudeOffset;
+									if (this.SpectralAnalysisNormalSeriesActiveFlag[(int)Common.SpectralAnalysisNormalSeries.Waterfall])
 									{
-										WaterfallFunction.Make_yWaterfall(num5, i, (int)ptlTxPoints);
+										WaterfallFunction.Make_yWaterfall(amplitude, i, ptlTxPoints);
 									}
 									else
 									{
-										this.dblRawData[i] = num5 + this.LeftAxisMaxValueOfSpectralAnalysis[0];
+										this.dblRawData[i] = amplitude + this.LeftAxisMaxValueOfSpectralAnalysis[0];
 										this.Data_Processing(i);
-										if (this.SpectralAnalysisNormalSeriesActiveFlag[1])
+										if (this.SpectralAnalysisNormalSeriesActiveFlag[(int)Common.SpectralAnalysisNormalSeries.Density])
 										{
-											DensityFunction.Make_yDensity(num5, i, (int)ptlTxPoints, DensityFunction.EscapeFactorCoefficient[(int)this.curTSADongle.VSA2017Para.DensityEscapeFactorCoefficientIndex]);
+											DensityFunction.Make_yDensity(amplitude, i, ptlTxPoints, DensityFunction.EscapeFactorCoefficient[this.curTSADongle.VSA2017Para.DensityEscapeFactorCoefficientIndex]);
 										}
 									}
 								}
 							}
-							else if (num3 == 0)
+							else if (payloadType == 0)
 							{
-								this.iPoint[i] = (short)((int)this.rxBuffer[i * 4 + num4] + (int)this.rxBuffer[i * 4 + 1 + num4] * 256);
-								this.qPoint[i] = (short)((int)this.rxBuffer[i * 4 + 2 + num4] + (int)this.rxBuffer[i * 4 + 3 + num4] * 256);
+								this.iPoint[i] = (short)(this.rxBuffer[i * 4 + payloadOffset] + this.rxBuffer[i * 4 + 1 + payloadOffset] * 256);
+								this.qPoint[i] = (short)(this.rxBuffer[i * 4 + 2 + payloadOffset] + this.rxBuffer[i * 4 + 3 + payloadOffset] * 256);
 							}
 						}
-						if (num3 == 0)
+						if (payloadType == 0)
 						{
 							// With no demodulation the IQ block goes through the FFT. Otherwise
 							// the same samples feed analog or digital demodulation and never reach
@@ -212,9 +212,9 @@ namespace TSA
 								{
 									this.phase = this.curTSADongle.VSA2017Para.ShiftPhase;
 								}
-								DSP.VSA2017.Make_IQ_Dephasing(this.iPoint, this.qPoint, (int)ptlTxPoints, this.phase, ref this.iPhaseShiftPoint, ref this.qPhaseShiftPoint);
-								double[] array2 = DSP.VSA2017.Excute_Analog_Demodulation((DongleParameter.VSA2017.DemodulationMode)demodulationMode, this.iPhaseShiftPoint, this.qPhaseShiftPoint, (int)ptlTxPoints);
-								this.AnalogDemodulationData = DSP.VSA2017.Excute_FIR_Module(DSP.VSA2017.AnalogDemodulationFIRCoefficient, DSP.VSA2017.AnalogDemodulationFIRCoefficient.Length, array2, array2.Length);
+								DSP.VSA2017.Make_IQ_Dephasing(this.iPoint, this.qPoint, ptlTxPoints, this.phase, ref this.iPhaseShiftPoint, ref this.qPhaseShiftPoint);
+								double[] demodulatedData = DSP.VSA2017.Excute_Analog_Demodulation((DongleParameter.VSA2017.DemodulationMode)demodulationMode, this.iPhaseShiftPoint, this.qPhaseShiftPoint, ptlTxPoints);
+								this.AnalogDemodulationData = DSP.VSA2017.Excute_FIR_Module(DSP.VSA2017.AnalogDemodulationFIRCoefficient, DSP.VSA2017.AnalogDemodulationFIRCoefficient.Length, demodulatedData, demodulatedData.Length);
 							}
 							else if (demodulationMode == System.Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.BPSK) || demodulationMode == System.Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.QPSK) || demodulationMode == System.Convert.ToByte(DongleParameter.VSA2017.DemodulationMode._8PSK) || demodulationMode == System.Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.GMSK) || demodulationMode == System.Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.MSK))
 							{
@@ -223,14 +223,14 @@ namespace TSA
 									// Digital modes can estimate the phase from the samples. In
 									// analog auto mode the phase is left as it was from the
 									// previous frame or the previous setting.
-									this.phase = DSP.VSA2017.Get_Phase_Of_Digital_Demodulation((DongleParameter.VSA2017.DemodulationMode)demodulationMode, this.iPoint, this.qPoint, (int)ptlTxPoints, Convert.ToInt32(this.curTSADongle.VSA2017Para.SamplesDividedBySymbol));
+									this.phase = DSP.VSA2017.Get_Phase_Of_Digital_Demodulation((DongleParameter.VSA2017.DemodulationMode)demodulationMode, this.iPoint, this.qPoint, ptlTxPoints, Convert.ToInt32(this.curTSADongle.VSA2017Para.SamplesDividedBySymbol));
 								}
 								else
 								{
 									this.phase = this.curTSADongle.VSA2017Para.ShiftPhase;
 								}
-								DSP.VSA2017.Make_IQ_Dephasing(this.iPoint, this.qPoint, (int)ptlTxPoints, this.phase, ref this.iPhaseShiftPoint, ref this.qPhaseShiftPoint);
-								DSP.VSA2017.Calculate_EVM((DongleParameter.VSA2017.DemodulationMode)demodulationMode, this.iPhaseShiftPoint, this.qPhaseShiftPoint, (int)ptlTxPoints, ref this.EVM, ref this.EVMPointVisible, ref this.EVM_AVE);
+								DSP.VSA2017.Make_IQ_Dephasing(this.iPoint, this.qPoint, ptlTxPoints, this.phase, ref this.iPhaseShiftPoint, ref this.qPhaseShiftPoint);
+								DSP.VSA2017.Calculate_EVM((DongleParameter.VSA2017.DemodulationMode)demodulationMode, this.iPhaseShiftPoint, this.qPhaseShiftPoint, ptlTxPoints, ref this.EVM, ref this.EVMPointVisible, ref this.EVM_AVE);
 							}
 						}
 						// The post-frame work (channel power, OBW, chart flag) runs once per
@@ -239,21 +239,21 @@ namespace TSA
 						if (this.curTSADongle.VSA2017Para.ScanMode == 0 || (this.curTSADongle.VSA2017Para.ScanMode != 0 && this.SingleScanSwitchOn))
 						{
 							this.SingleScanSwitchOn = false;
-							if (this.SpectralAnalysisNormalSeriesActiveFlag[8])
+							if (this.SpectralAnalysisNormalSeriesActiveFlag[(int)Common.SpectralAnalysisNormalSeries.Waterfall])
 							{
 								WaterfallFunction.Update_CurrentWaterfallIndex();
 							}
 							if (this.ChannelPowerIsEnable())
 							{
-								double[] array3 = new double[1000];
-								this.Get_DataArray(ChannelPowerFunction.ChannelPower.SeriesIndex, ref array3);
-								ChannelPowerFunction.Calculate_ChannelPower(ChannelPowerFunction.ChannelPower, array3);
+								double[] channelPowerData = new double[1000];
+								this.Get_DataArray(ChannelPowerFunction.ChannelPower.SeriesIndex, ref channelPowerData);
+								ChannelPowerFunction.Calculate_ChannelPower(ChannelPowerFunction.ChannelPower, channelPowerData);
 							}
 							if (this.OccupiedBandwidthIsEnable())
 							{
-								double[] array4 = new double[1000];
-								this.Get_DataArray(OccupiedBandwidthFunction.OccupiedBandwidth.SeriesIndex, ref array4);
-								OccupiedBandwidthFunction.Calculate_OccupiedBandwidth(OccupiedBandwidthFunction.OccupiedBandwidth, array4);
+								double[] occupiedBandwidthData = new double[1000];
+								this.Get_DataArray(OccupiedBandwidthFunction.OccupiedBandwidth.SeriesIndex, ref occupiedBandwidthData);
+								OccupiedBandwidthFunction.Calculate_OccupiedBandwidth(OccupiedBandwidthFunction.OccupiedBandwidth, occupiedBandwidthData);
 							}
 							// This is only a flag; the refresh thread polls it. A frame that
 							// arrives before the refresh runs overwrites the shared arrays in
@@ -262,10 +262,10 @@ namespace TSA
 						}
 						// This advances to the next packet slot in the ring and wraps to the start
 						// after RxBufferTotal slots.
-						num2 += nSize;
-						if (num2 >= nSize * Protocol.VSA2017VirtualCOM.RxBufferTotal)
+						packetOffset += nSize;
+						if (packetOffset >= nSize * Protocol.VSA2017VirtualCOM.RxBufferTotal)
 						{
-							num2 = 0;
+							packetOffset = 0;
 						}
 					}
 					else
@@ -301,19 +301,19 @@ namespace TSA
 			byte demodulationMode = _TSADongle.VSA2017Para.DemodulationMode;
 			if (demodulationMode == System.Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.Null))
 			{
-				if (this.SpectralAnalysisNormalSeriesActiveFlag[2])
+				if (this.SpectralAnalysisNormalSeriesActiveFlag[(int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Raw])
 				{
-					this.tchSpectralAnalysis.Series(2).AddArray((int)ptlTxPoints, this.dblRawData, System.Reflection.Missing.Value);
+					this.tchSpectralAnalysis.Series(2).AddArray(ptlTxPoints, this.dblRawData, System.Reflection.Missing.Value);
 				}
 				if (this.SpectralAnalysisNormalSeriesActiveFlag[3])
 				{
-					this.tchSpectralAnalysis.Series(3).AddArray((int)ptlTxPoints, this.dblAverageData, System.Reflection.Missing.Value);
+					this.tchSpectralAnalysis.Series(3).AddArray(ptlTxPoints, this.dblAverageData, System.Reflection.Missing.Value);
 				}
 				if (this.SpectralAnalysisNormalSeriesActiveFlag[4])
 				{
-					this.tchSpectralAnalysis.Series(4).AddArray((int)ptlTxPoints, this.dblMaxData, System.Reflection.Missing.Value);
+					this.tchSpectralAnalysis.Series(4).AddArray(ptlTxPoints, this.dblMaxData, System.Reflection.Missing.Value);
 				}
-				if (this.SpectralAnalysisNormalSeriesActiveFlag[1])
+				if (this.SpectralAnalysisNormalSeriesActiveFlag[(int)Common.SpectralAnalysisNormalSeries.Density])
 				{
 					DensityFunction.Assign_to_yDensityObject();
 					// 200000 ticks is 20 ms, which throttles colour-grid redraws to at most about
@@ -325,7 +325,7 @@ namespace TSA
 						this.tchSpectralAnalysis.Series(1).asColorGrid.AddArrayXYZ(DensityFunction.xDensityObject, DensityFunction.yDensityObject, DensityFunction.zDensityObject);
 					}
 				}
-				if (this.SpectralAnalysisNormalSeriesActiveFlag[8])
+				if (this.SpectralAnalysisNormalSeriesActiveFlag[(int)Common.SpectralAnalysisNormalSeries.Waterfall])
 				{
 					WaterfallFunction.Assign_to_WaterfallObject();
 					if ((System.DateTime.Now.Ticks - this.oldTime.Ticks) > 200000L)
@@ -358,8 +358,8 @@ namespace TSA
 			{
 				if (this.DemodulationSeriesActiveFlag[0])
 				{
-					this.tchIQRawData.Series(0).AddArray((int)ptlTxPoints, this.iPoint, System.Reflection.Missing.Value);
-					this.tchIQRawData.Series(1).AddArray((int)ptlTxPoints, this.qPoint, System.Reflection.Missing.Value);
+					this.tchIQRawData.Series(0).AddArray(ptlTxPoints, this.iPoint, System.Reflection.Missing.Value);
+					this.tchIQRawData.Series(1).AddArray(ptlTxPoints, this.qPoint, System.Reflection.Missing.Value);
 				}
 				if (this.DemodulationSeriesActiveFlag[1])
 				{
@@ -369,8 +369,8 @@ namespace TSA
 					}
 					else if (demodulationMode == System.Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.BPSK) || demodulationMode == System.Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.QPSK) || demodulationMode == System.Convert.ToByte(DongleParameter.VSA2017.DemodulationMode._8PSK) || demodulationMode == System.Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.GMSK) || demodulationMode == System.Convert.ToByte(DongleParameter.VSA2017.DemodulationMode.MSK))
 					{
-						this.tchIQPhaseShift.Series(0).AddArray((int)ptlTxPoints, this.iPhaseShiftPoint, System.Reflection.Missing.Value);
-						this.tchIQPhaseShift.Series(1).AddArray((int)ptlTxPoints, this.qPhaseShiftPoint, System.Reflection.Missing.Value);
+						this.tchIQPhaseShift.Series(0).AddArray(ptlTxPoints, this.iPhaseShiftPoint, System.Reflection.Missing.Value);
+						this.tchIQPhaseShift.Series(1).AddArray(ptlTxPoints, this.qPhaseShiftPoint, System.Reflection.Missing.Value);
 					}
 				}
 				if (this.DemodulationSeriesActiveFlag[2])
@@ -383,39 +383,39 @@ namespace TSA
 							this.tchEVM.Series(0).AddXY((double)i, this.EVM[i], string.Empty, Convert.ToUInt32(65535));
 						}
 					}
-					this.tchEVM.Series(1).AddArray((int)ptlTxPoints, this.EVM_AVE, System.Reflection.Missing.Value);
+					this.tchEVM.Series(1).AddArray(ptlTxPoints, this.EVM_AVE, System.Reflection.Missing.Value);
 					this.Update_EVM_TeeChart_Display_Area();
 				}
 				if (this.DemodulationSeriesActiveFlag[3])
 				{
-					int num = 0;
-					int num2 = this.curTSADongle.VSA2017Para.SymbolDisplayNumberOfDigitalDemodulation;
-					// Each symbol spans num2 points. The shifts by 3 turn point counts into byte
+					int eyeSeriesIndex = 0;
+					int eyeTracePoints = this.curTSADongle.VSA2017Para.SymbolDisplayNumberOfDigitalDemodulation;
+					// Each symbol spans eyeTracePoints points. The shifts by 3 turn point counts into byte
 					// offsets, because the eye copy reads 8-byte doubles through the pinned
 					// pointers.
-					int num3 = num2 << 3;
-					int num4 = 0;
-					for (int j = 1; j < (int)ptlTxPoints; j++)
+					int eyeTraceBytes = eyeTracePoints << 3;
+					int startOffset = 0;
+					for (int j = 1; j < ptlTxPoints; j++)
 					{
 						if (this.iPhaseShiftPoint[j] >= 0.0 && this.iPhaseShiftPoint[j - 1] < 0.0)
 						{
-							num4 = j;
+							startOffset = j;
 							break;
 						}
 					}
-					num4 <<= 3;
-					double[] array = new double[num2];
-					for (int k = 0; k < (int)(ptlTxPoints - (num4 >> 3)) / num2; k++)
+					startOffset <<= 3;
+					double[] eyeTrace = new double[eyeTracePoints];
+					for (int k = 0; k < (ptlTxPoints - (startOffset >> 3)) / eyeTracePoints; k++)
 					{
-						Marshal.Copy(this.pIPointObject + (k * num3 + num4), array, 0, num2);
-						this.tchEye.Series(num++).AddArray(num2, array, System.Reflection.Missing.Value);
-						Marshal.Copy(this.pQPointObject + (k * num3 + num4), array, 0, num2);
-						this.tchEye.Series(num++).AddArray(num2, array, System.Reflection.Missing.Value);
+						Marshal.Copy(this.pIPointObject + (k * eyeTraceBytes + startOffset), eyeTrace, 0, eyeTracePoints);
+						this.tchEye.Series(eyeSeriesIndex++).AddArray(eyeTracePoints, eyeTrace, System.Reflection.Missing.Value);
+						Marshal.Copy(this.pQPointObject + (k * eyeTraceBytes + startOffset), eyeTrace, 0, eyeTracePoints);
+						this.tchEye.Series(eyeSeriesIndex++).AddArray(eyeTracePoints, eyeTrace, System.Reflection.Missing.Value);
 					}
 				}
 				if (this.DemodulationSeriesActiveFlag[4])
 				{
-					this.tchConstellation.Series(0).AddArray((int)ptlTxPoints, this.qPhaseShiftPoint, this.iPhaseShiftPoint);
+					this.tchConstellation.Series(0).AddArray(ptlTxPoints, this.qPhaseShiftPoint, this.iPhaseShiftPoint);
 					this.tchConstellation.Series(1).Clear();
 					for (int l = 0; l < this.EVM.Length; l++)
 					{
@@ -476,8 +476,8 @@ namespace TSA
 			this.Write_Para_to_File(SystemFolder.FoldersOperation.MasterFolderPath + "\\command.txt", _TSADongle);
 			if (this.Send_TSA2015_Command_Packet(_TSADongle.USBDongleInfo.DeviceHandle, this.txBuffer, length) != 0)
 			{
-				ushort num = this.Analyse_Ack_Packet(_TSADongle.USBDongleInfo.DeviceHandle, _ID, this.rxBuffer);
-				this.Display_Message(this.Return_TSA2015_Error_Text(num));
+				ushort errorCode = this.Analyse_Ack_Packet(_TSADongle.USBDongleInfo.DeviceHandle, _ID, this.rxBuffer);
+				this.Display_Message(this.Return_TSA2015_Error_Text(errorCode));
 			}
 			// Bit 15 of ptlMode marks a streaming mode; only then is the receive thread started.
 			if ((_TSADongle.VSA2017Para.ptlMode & 32768) != 0)
@@ -517,35 +517,35 @@ namespace TSA
 		}
 		private void FFT_Convert(short[] _iPoint, short[] _qPoint, double[] _FIR, bool _blReverse)
 		{
-			Complex[] array = new Complex[DongleParameter.VSA2017.FFTCaculationPoints];
+			Complex[] windowedIQ = new Complex[DongleParameter.VSA2017.FFTCaculationPoints];
 			for (int i = 0; i < DongleParameter.VSA2017.FFTCaculationPoints; i++)
 			{
-				array[i] = new Complex((double)_qPoint[i] * _FIR[i], (double)_iPoint[i] * _FIR[i]);
+				windowedIQ[i] = new Complex(_qPoint[i] * _FIR[i], _iPoint[i] * _FIR[i]);
 			}
-			Complex[] array2 = DSP.VSA2017.FFT_Formula(array, DongleParameter.VSA2017.FFTCaculationPoints);
+			Complex[] spectrum = DSP.VSA2017.FFT_Formula(windowedIQ, DongleParameter.VSA2017.FFTCaculationPoints);
 			for (int j = 0; j < DongleParameter.VSA2017.FFTDisplayPoints; j++)
 			{
-				int num = j;
+				int binIndex = j;
 				if (_blReverse)
 				{
 					// The reverse option mirrors the bin order, taking output bins from the top of
 					// the FFT down.
-					num = DongleParameter.VSA2017.FFTCaculationPoints - j - 1;
+					binIndex = DongleParameter.VSA2017.FFTCaculationPoints - j - 1;
 				}
 				// 20*log10 is used because the FFT gives an amplitude magnitude, whereas the
 				// spectrum path uses 10*log10 on power.
-				double num2 = 20.0 * System.Math.Log10(array2[num].Magnitude) - this.curTSADongle.VSA2017Para.ReferenceValue + this.curTSADongle.VSA2017Para.AmplitudeOffset;
-				if (this.SpectralAnalysisNormalSeriesActiveFlag[8])
+				double amplitude = 20.0 * System.Math.Log10(spectrum[binIndex].Magnitude) - this.curTSADongle.VSA2017Para.ReferenceValue + this.curTSADongle.VSA2017Para.AmplitudeOffset;
+				if (this.SpectralAnalysisNormalSeriesActiveFlag[(int)Common.SpectralAnalysisNormalSeries.Waterfall])
 				{
-					WaterfallFunction.Make_yWaterfall(num2, j, (int)DongleParameter.VSA2017.FFTDisplayPoints);
+					WaterfallFunction.Make_yWaterfall(amplitude, j, DongleParameter.VSA2017.FFTDisplayPoints);
 				}
 				else
 				{
-					this.dblRawData[j] = num2 + this.LeftAxisMaxValueOfSpectralAnalysis[0];
+					this.dblRawData[j] = amplitude + this.LeftAxisMaxValueOfSpectralAnalysis[0];
 					this.Data_Processing(j);
-					if (this.SpectralAnalysisNormalSeriesActiveFlag[1])
+					if (this.SpectralAnalysisNormalSeriesActiveFlag[(int)Common.SpectralAnalysisNormalSeries.Density])
 					{
-						DensityFunction.Make_yDensity(num2, j, (int)DongleParameter.VSA2017.FFTDisplayPoints, DensityFunction.EscapeFactorCoefficient[(int)this.curTSADongle.VSA2017Para.DensityEscapeFactorCoefficientIndex]);
+						DensityFunction.Make_yDensity(amplitude, j, DongleParameter.VSA2017.FFTDisplayPoints, DensityFunction.EscapeFactorCoefficient[this.curTSADongle.VSA2017Para.DensityEscapeFactorCoefficientIndex]);
 					}
 				}
 			}
@@ -592,19 +592,19 @@ namespace TSA
 				// readings give a mean over 3 values.
 				this.dblAverageArray[_DataIndex, this.intAverageArrayDPTR[_DataIndex]] = this.dblRawData[_DataIndex];
 				this.intAverageArrayDPTR[_DataIndex] = Common.Function.Variable_Increament_with_Loop(this.intAverageArrayDPTR[_DataIndex], 0, 15, 1);
-				double num = 0.0;
-				int num2 = 0;
+				double sum = 0.0;
+				int count = 0;
 				for (int i = 0; i < 16; i++)
 				{
 					if (this.dblAverageArray[_DataIndex, i] > double.MinValue)
 					{
-						num += this.dblAverageArray[_DataIndex, i];
-						num2++;
+						sum += this.dblAverageArray[_DataIndex, i];
+						count++;
 					}
 				}
-				this.dblAverageData[_DataIndex] = num / (double)num2;
+				this.dblAverageData[_DataIndex] = sum / count;
 			}
-			if (LimitLineFunction.IsLimitLineValid(LimitLineFunction.LimitLines) && this.SpectralAnalysisNormalSeriesActiveFlag[2])
+			if (LimitLineFunction.IsLimitLineValid(LimitLineFunction.LimitLines) && this.SpectralAnalysisNormalSeriesActiveFlag[(int)SpectrumAnalyzer.Chart.SeriesIndexOfSpectrumAnalyzer.Raw])
 			{
 				string limitLine_Result_String = this.Get_LimitLine_Result_String(this.dblRawData[_DataIndex], _DataIndex, LimitLineFunction.LimitLines);
 				if (limitLine_Result_String != string.Empty)

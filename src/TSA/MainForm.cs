@@ -196,33 +196,33 @@ namespace TSA
         /// These buffers are allocated once at the maximum point count and are never resized, so no
         /// point count may exceed that maximum.
         /// </summary>
-        private short[] iPoint = new short[(int)DongleParameter.VSA2017.PointsMaxValue];
-        private short[] qPoint = new short[(int)DongleParameter.VSA2017.PointsMaxValue];
-        private double[] iPhaseShiftPoint = new double[(int)DongleParameter.VSA2017.PointsMaxValue];
-        private double[] qPhaseShiftPoint = new double[(int)DongleParameter.VSA2017.PointsMaxValue];
-        private double[] AnalogDemodulationData = new double[(int)DongleParameter.VSA2017.FFTCaculationPoints];
-        private double[] EVM = new double[(int)DongleParameter.VSA2017.FFTCaculationPoints];
-        private bool[] EVMPointVisible = new bool[(int)DongleParameter.VSA2017.FFTCaculationPoints];
-        private double[] EVM_AVE = new double[(int)DongleParameter.VSA2017.FFTCaculationPoints];
+        private short[] iPoint = new short[DongleParameter.VSA2017.PointsMaxValue];
+        private short[] qPoint = new short[DongleParameter.VSA2017.PointsMaxValue];
+        private double[] iPhaseShiftPoint = new double[DongleParameter.VSA2017.PointsMaxValue];
+        private double[] qPhaseShiftPoint = new double[DongleParameter.VSA2017.PointsMaxValue];
+        private double[] AnalogDemodulationData = new double[DongleParameter.VSA2017.FFTCaculationPoints];
+        private double[] EVM = new double[DongleParameter.VSA2017.FFTCaculationPoints];
+        private bool[] EVMPointVisible = new bool[DongleParameter.VSA2017.FFTCaculationPoints];
+        private double[] EVM_AVE = new double[DongleParameter.VSA2017.FFTCaculationPoints];
         private double phase = 0;
-        private byte[] SingleDataBuffer = new byte[(int)Protocol.VSA2017VirtualCOM.SingleRxBufferMaxSize];
+        private byte[] SingleDataBuffer = new byte[Protocol.VSA2017VirtualCOM.SingleRxBufferMaxSize];
         private bool bRefreshChartThread = false;
         private DateTime oldTime = DateTime.Now;
-        private double[] dblRBW = new double[(int)DongleParameter.VSA2017.FFTCaculationPoints];
-        private double[] dblRawData = new double[(int)DongleParameter.VSA2017.PointsMaxValue];
-        private double[] dblAverageData = new double[(int)DongleParameter.VSA2017.PointsMaxValue];
-        private double[] dblMaxData = new double[(int)DongleParameter.VSA2017.PointsMaxValue];
+        private double[] dblRBW = new double[DongleParameter.VSA2017.FFTCaculationPoints];
+        private double[] dblRawData = new double[DongleParameter.VSA2017.PointsMaxValue];
+        private double[] dblAverageData = new double[DongleParameter.VSA2017.PointsMaxValue];
+        private double[] dblMaxData = new double[DongleParameter.VSA2017.PointsMaxValue];
         /// <summary>
         /// Each point keeps at most 16 samples in the second dimension; intAverageArrayDPTR holds
         /// one entry per point alongside it.
         /// </summary>
-        private double[,] dblAverageArray = new double[(int)DongleParameter.VSA2017.PointsMaxValue, 16];
-        private int[] intAverageArrayDPTR = new int[(int)DongleParameter.VSA2017.PointsMaxValue];
+        private double[,] dblAverageArray = new double[DongleParameter.VSA2017.PointsMaxValue, 16];
+        private int[] intAverageArrayDPTR = new int[DongleParameter.VSA2017.PointsMaxValue];
         /// <summary>
         /// Holds RxBufferTotal receive blocks of SingleRxBufferMaxSize bytes each.
         /// </summary>
         private byte[] rxBuffer = new byte[Protocol.VSA2017VirtualCOM.SingleRxBufferMaxSize * Protocol.VSA2017VirtualCOM.RxBufferTotal];
-        private byte[] txBuffer = new byte[(int)Protocol.VSA2017VirtualCOM.txBufferMaxSize];
+        private byte[] txBuffer = new byte[Protocol.VSA2017VirtualCOM.txBufferMaxSize];
         private byte ID = 0;
         private ushort SubID = 0;
         private bool[] DemodulationSeriesActiveFlag = new bool[Enum.GetValues(typeof(Constant.DigitalDemodulationChartType)).Length];

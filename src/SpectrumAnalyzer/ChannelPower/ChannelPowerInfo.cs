@@ -34,11 +34,11 @@ namespace SpectrumAnalyzer.ChannelPower
             Value = new List<double>();
 
             ulong span = 0;
-            if (Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[0])
+            if (Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[(int)Modulation.ProductNameIndex.TSA2012])
             {
                 span = Convert.ToUInt64(_TSADongle.TSA2012Para.Step) * (_TSADongle.TSA2012Para.Points - 1);
             }
-            else if (Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[1])
+            else if (Model.Return_Product_Name(_TSADongle.USBDongleInfo.SerialNumber) == Model.ProductName[(int)Modulation.ProductNameIndex.VSA2017])
             {
                 span = _TSADongle.VSA2017Para.SpanFrequency;
             }

@@ -68,9 +68,9 @@ namespace SpectrumAnalyzer.LimitLine
             for (int p = 0; p < _points; p++)
             {
                 double position = (_points > 1) ? (double)p * (_sourceArray.Length - 1) / (_points - 1) : 0;
-                int a = Math.Min((int)position, _sourceArray.Length - 1);
-                int b = Math.Min(a + 1, _sourceArray.Length - 1);
-                destination[p] = _sourceArray[a] + (_sourceArray[b] - _sourceArray[a]) * (position - a);
+                int lower = Math.Min((int)position, _sourceArray.Length - 1);
+                int upper = Math.Min(lower + 1, _sourceArray.Length - 1);
+                destination[p] = _sourceArray[lower] + (_sourceArray[upper] - _sourceArray[lower]) * (position - lower);
             }
             return destination;
         }

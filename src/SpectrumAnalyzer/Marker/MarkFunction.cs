@@ -117,14 +117,14 @@ namespace SpectrumAnalyzer.Marker
         /// </summary>
         public static string Return_Marker_Information_String(MarkerInfo[] _Marker)
         {
-            string a = string.Empty;
+            string text = string.Empty;
             for (int b = _Marker.GetLowerBound(0); b < _Marker.Length; b++)
             {
-                a += Convert.ToInt32(_Marker[b].Enable) + "," +  _Marker[b].SeriesIndex + "," + _Marker[b].ValueIndex + Common.Constant.SeparatorString;
+                text += Convert.ToInt32(_Marker[b].Enable) + "," +  _Marker[b].SeriesIndex + "," + _Marker[b].ValueIndex + Common.Constant.SeparatorString;
             }
             // Drops the trailing separator; this assumes SeparatorString is one character and the
             // array is non-empty.
-            return a.Substring(0, a.Length - 1);
+            return text.Substring(0, text.Length - 1);
         }
 
         /// <summary>
@@ -134,8 +134,8 @@ namespace SpectrumAnalyzer.Marker
         public static bool Set_Marker_from_Information_String(MarkerInfo[] _Marker, string _MarkerInfoString)
         {
             // Splits only on the first character of SeparatorString.
-            string[] s = _MarkerInfoString.Split(Common.Constant.SeparatorString.ToCharArray()[0]);
-            if (s.Length != _Marker.Length)
+            string[] records = _MarkerInfoString.Split(Common.Constant.SeparatorString.ToCharArray()[0]);
+            if (records.Length != _Marker.Length)
             {
                 return false;
             }
@@ -143,28 +143,28 @@ namespace SpectrumAnalyzer.Marker
             {
                 for (int a = _Marker.GetLowerBound(0); a < _Marker.Length; a++)
                 {
-                    string[] s2 = s[a].Split(',');
-                    if (s2.Length != 3)
+                    string[] fields = records[a].Split(',');
+                    if (fields.Length != 3)
                     {
                         return false;
                     }
-                    else if (s2[0] != "0" && s2[0] != "1")
+                    else if (fields[0] != "0" && fields[0] != "1")
                     {
                         return false;
                     }
-                    else if (s2[1] != "0" && s2[1] != "1" && s2[1] != "2" && s2[1] != "3")
+                    else if (fields[1] != "0" && fields[1] != "1" && fields[1] != "2" && fields[1] != "3")
                     {
                         return false;
                     }
-                    else if (!Common.Function.IsUnsign(s2[2]))
+                    else if (!Common.Function.IsUnsign(fields[2]))
                     {
                         return false;
                     }
                     else
                     {
-                        _Marker[a].Enable = Convert.ToBoolean(Convert.ToInt32(s2[0]));
-                        _Marker[a].SeriesIndex = Convert.ToInt32(s2[1]);
-                        _Marker[a].ValueIndex = Convert.ToInt32(s2[2]);
+                        _Marker[a].Enable = Convert.ToBoolean(Convert.ToInt32(fields[0]));
+                        _Marker[a].SeriesIndex = Convert.ToInt32(fields[1]);
+                        _Marker[a].ValueIndex = Convert.ToInt32(fields[2]);
                         // Auto-tracking is always reset on load; it is not part of the saved
                         // string.
                         _Marker[a].AutomaticTrackingFunctionIndex = 0;
@@ -272,12 +272,10 @@ namespace SpectrumAnalyzer.Marker
         {
             int returnItem1 = _currentItem1;
             int closest = int.MaxValue;
-            Tuple<int, double> tuple;
             if (_left)
             {
-                foreach (var tuple1 in _peak)
+                foreach (var tuple in _peak)
                 {
-                    tuple = tuple1;
                     if (tuple.Item1 < _currentItem1)
                     {
                         if ((_currentItem1 - tuple.Item1) < closest)
@@ -290,9 +288,8 @@ namespace SpectrumAnalyzer.Marker
             }
             else
             {
-                foreach (var tuple1 in _peak)
+                foreach (var tuple in _peak)
                 {
-                    tuple = tuple1;
                     if (tuple.Item1 > _currentItem1)
                     {
                         if ((tuple.Item1 - _currentItem1) < closest)

@@ -95,13 +95,13 @@ namespace SpectrumAnalyzer.OccupiedBandwidth
             }
             //Third, widen around the middle point until the ratio of power is reached
             bool running = true;
-            double middle_power = total_power * _OccupiedBandwidth.Ratio / 100;
+            double occupied_power = total_power * _OccupiedBandwidth.Ratio / 100;
             double statistics_power = Math.Pow(10, (_rawData[middle_point] - _OccupiedBandwidth.RBWFactor) / 10);
             int left_point = middle_point;
             int right_point = middle_point;
             do
             {
-                if (statistics_power < middle_power)
+                if (statistics_power < occupied_power)
                 {
                     // Widens by one point on each side per step; a side already at the edge stops
                     // at the edge and adds nothing, and the loop ends when both edges are reached.

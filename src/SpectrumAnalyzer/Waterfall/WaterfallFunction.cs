@@ -99,16 +99,15 @@ namespace SpectrumAnalyzer.Waterfall
             {
                 // Maps a reading to a height of 1 + (raw - cutoff)/80, with a floor of 0.01, e.g.
                 // a cutoff of -20 and a reading of -60 gives 0.5.
-                double d = -_rawData + CutOffLevel;
-                double b = 0d - d;
-                double c = b / 80;
-                double e = 1d + c;
-                double a = e;
-                if (a < 0.01)
+                double belowCutOff = -_rawData + CutOffLevel;
+                double relativeLevel = 0d - belowCutOff;
+                double scaledLevel = relativeLevel / 80;
+                double height = 1d + scaledLevel;
+                if (height < 0.01)
                 {
-                    a = 0.01;
+                    height = 0.01;
                 }
-                yWaterfall[Convert.ToInt32(CurrentWaterfallIndex * _points + _pointIndex)] = a;
+                yWaterfall[Convert.ToInt32(CurrentWaterfallIndex * _points + _pointIndex)] = height;
             }
             else
             {
