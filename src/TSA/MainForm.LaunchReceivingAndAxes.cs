@@ -816,7 +816,7 @@ namespace TSA
                 if (_FrequencyArray[k] != UInt64.MaxValue)
                 {
                     //for FullBand and ScanHalfBand (10MHz frequency resolution)
-                    FrequencyLabel[k] = Keep_Decimal_Place(Convert.ToString(Unit.UnitConversion.ReturnValueWithUnit(Convert.ToDouble(FrequencyArray[k]) / Convert.ToDouble(DongleParameter.VSA2017.FrequencyResolutionRatio), _Unit)), -1);
+                    FrequencyLabel[k] = Keep_Decimal_Place(Convert.ToString(Unit.UnitConversion.ReturnValueWithUnit(Convert.ToDouble(_FrequencyArray[k]) / Convert.ToDouble(DongleParameter.VSA2017.FrequencyResolutionRatio), _Unit)), -1);
                 }
                 else
                 {

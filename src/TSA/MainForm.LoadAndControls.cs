@@ -85,10 +85,10 @@ namespace TSA
 
             if (hRxDataBufferObject.IsAllocated)
                 hRxDataBufferObject.Free();
-            if (hIPointObject.IsAllocated)
-                hIPointObject.Free();
-            if (hQPointObject.IsAllocated)
-                hQPointObject.Free();
+            if (hIPhaseShiftPointObject.IsAllocated)
+                hIPhaseShiftPointObject.Free();
+            if (hQPhaseShiftPointObject.IsAllocated)
+                hQPhaseShiftPointObject.Free();
         }
 
         private void MainForm_MouseWheel(object sender, MouseEventArgs e)

@@ -332,7 +332,7 @@ namespace TSA
             double[] DataArray = new double[PointAmount];
             // This allocation is only used for series indices that Get_DataArray does not map.
             Get_DataArray(_seriesIndex, ref DataArray);
-            List<Tuple<int, double>> Peak = MarkFunction.Make_Peak_List(DataArray, PointAmount, PeakCoff);
+            List<Tuple<int, double>> Peak = MarkFunction.Make_Peak_List(DataArray, PointAmount, PeakCoefficient);
             Input_Peak_List(_seriesIndex, Peak);
         }
 

@@ -1024,7 +1024,7 @@ namespace TSA
                         _InvokeCode = 3;
                     }
                 }
-                else if (_CommandString == TSA2012Adapter.CommandString[1]) // calibration
+                else if (_CommandString == TSA2012Adapter.CommandString[1]) // stop
                 {
                     if (_RxBuffer[1] == Convert.ToByte(TSA2012Adapter.CommandID.Ack) && _RxBuffer[2] == Convert.ToByte(TSA2012.ErrorType.Everything_OK))
                     {

@@ -112,23 +112,23 @@ namespace TSA
 			{
 				this.hRxDataBufferObject.Free();
 			}
-			if (this.hIPointObject.IsAllocated)
+			if (this.hIPhaseShiftPointObject.IsAllocated)
 			{
-				this.hIPointObject.Free();
+				this.hIPhaseShiftPointObject.Free();
 			}
-			if (this.hQPointObject.IsAllocated)
+			if (this.hQPhaseShiftPointObject.IsAllocated)
 			{
-				this.hQPointObject.Free();
+				this.hQPhaseShiftPointObject.Free();
 			}
 			// The receive buffer and the phase-shift arrays are pinned for as long as the thread
-			// runs. Reads go through raw pointers, and the eye diagram copies from pIPointObject
-			// and pQPointObject, so these arrays must not be reallocated while pinned.
+			// runs. Reads go through raw pointers, and the eye diagram copies from pIPhaseShiftPointObject
+			// and pQPhaseShiftPointObject, so these arrays must not be reallocated while pinned.
 			this.hRxDataBufferObject = GCHandle.Alloc(this.rxBuffer, GCHandleType.Pinned);
 			this.pRxDataBufferObject = this.hRxDataBufferObject.AddrOfPinnedObject();
-			this.hIPointObject = GCHandle.Alloc(this.iPhaseShiftPoint, GCHandleType.Pinned);
-			this.pIPointObject = this.hIPointObject.AddrOfPinnedObject();
-			this.hQPointObject = GCHandle.Alloc(this.qPhaseShiftPoint, GCHandleType.Pinned);
-			this.pQPointObject = this.hQPointObject.AddrOfPinnedObject();
+			this.hIPhaseShiftPointObject = GCHandle.Alloc(this.iPhaseShiftPoint, GCHandleType.Pinned);
+			this.pIPhaseShiftPointObject = this.hIPhaseShiftPointObject.AddrOfPinnedObject();
+			this.hQPhaseShiftPointObject = GCHandle.Alloc(this.qPhaseShiftPoint, GCHandleType.Pinned);
+			this.pQPhaseShiftPointObject = this.hQPhaseShiftPointObject.AddrOfPinnedObject();
 			int packetOffset = 0;
 			ushort ptlTxPoints = this.curTSADongle.VSA2017Para.ptlTxPoints;
 			double referenceValue = this.curTSADongle.VSA2017Para.ReferenceValue;
@@ -317,20 +317,20 @@ namespace TSA
 				{
 					DensityFunction.Assign_to_yDensityObject();
 					// 200000 ticks is 20 ms, which throttles colour-grid redraws to at most about
-					// 50 per second. Density and waterfall share oldTime, so one can hold back the
+					// 50 per second. Density and waterfall share lastColorGridRefreshTime, so one can hold back the
 					// other.
-					if ((System.DateTime.Now.Ticks - this.oldTime.Ticks) > 200000L)
+					if ((System.DateTime.Now.Ticks - this.lastColorGridRefreshTime.Ticks) > 200000L)
 					{
-						this.oldTime = System.DateTime.Now;
+						this.lastColorGridRefreshTime = System.DateTime.Now;
 						this.tchSpectralAnalysis.Series(1).asColorGrid.AddArrayXYZ(DensityFunction.xDensityObject, DensityFunction.yDensityObject, DensityFunction.zDensityObject);
 					}
 				}
 				if (this.SpectralAnalysisNormalSeriesActiveFlag[(int)Common.SpectralAnalysisNormalSeries.Waterfall])
 				{
 					WaterfallFunction.Assign_to_WaterfallObject();
-					if ((System.DateTime.Now.Ticks - this.oldTime.Ticks) > 200000L)
+					if ((System.DateTime.Now.Ticks - this.lastColorGridRefreshTime.Ticks) > 200000L)
 					{
-						this.oldTime = System.DateTime.Now;
+						this.lastColorGridRefreshTime = System.DateTime.Now;
 						this.tchWaterfallSpectralAnalysis.Series(0).asColorGrid.AddArrayXYZ(WaterfallFunction.xWaterfallObject, WaterfallFunction.yWaterfallObject, WaterfallFunction.zWaterfallObject);
 					}
 				}
@@ -407,9 +407,9 @@ namespace TSA
 					double[] eyeTrace = new double[eyeTracePoints];
 					for (int k = 0; k < (ptlTxPoints - (startOffset >> 3)) / eyeTracePoints; k++)
 					{
-						Marshal.Copy(this.pIPointObject + (k * eyeTraceBytes + startOffset), eyeTrace, 0, eyeTracePoints);
+						Marshal.Copy(this.pIPhaseShiftPointObject + (k * eyeTraceBytes + startOffset), eyeTrace, 0, eyeTracePoints);
 						this.tchEye.Series(eyeSeriesIndex++).AddArray(eyeTracePoints, eyeTrace, System.Reflection.Missing.Value);
-						Marshal.Copy(this.pQPointObject + (k * eyeTraceBytes + startOffset), eyeTrace, 0, eyeTracePoints);
+						Marshal.Copy(this.pQPhaseShiftPointObject + (k * eyeTraceBytes + startOffset), eyeTrace, 0, eyeTracePoints);
 						this.tchEye.Series(eyeSeriesIndex++).AddArray(eyeTracePoints, eyeTrace, System.Reflection.Missing.Value);
 					}
 				}

@@ -32,8 +32,8 @@ namespace TSA
         private Thread TSA2017CaptureIQThread;
 
         private GCHandle hRxDataBufferObject;
-        private GCHandle hIPointObject;
-        private GCHandle hQPointObject;
+        private GCHandle hIPhaseShiftPointObject;
+        private GCHandle hQPhaseShiftPointObject;
 
         private bool bFlashSwitch = false;
         private List<DongleParameter.TSADongleInfo> TSADongle = new List<DongleParameter.TSADongleInfo>();
@@ -156,7 +156,7 @@ namespace TSA
         private List<Tuple<int, double>> PeakOfAverage = new List<Tuple<int, double>>();
         private List<Tuple<int, double>> PeakOfMax = new List<Tuple<int, double>>();
         private List<Tuple<int, double>> PeakOfRef = new List<Tuple<int, double>>();
-        private double PeakCoff = 0.3;
+        private double PeakCoefficient = 0.3;
 
         private bool bAlarmSoundRunning = false;
         private string LimitLineFailInfoString = string.Empty;
@@ -188,8 +188,8 @@ namespace TSA
         private bool SingleScanSwitchOn = false;
 
         private IntPtr pRxDataBufferObject = IntPtr.Zero;
-        private IntPtr pIPointObject = IntPtr.Zero;
-        private IntPtr pQPointObject = IntPtr.Zero;
+        private IntPtr pIPhaseShiftPointObject = IntPtr.Zero;
+        private IntPtr pQPhaseShiftPointObject = IntPtr.Zero;
         private bool bCaptureIQThread = false;
         private bool bRefreshChart = false;
         /// <summary>
@@ -207,7 +207,7 @@ namespace TSA
         private double phase = 0;
         private byte[] SingleDataBuffer = new byte[Protocol.VSA2017VirtualCOM.SingleRxBufferMaxSize];
         private bool bRefreshChartThread = false;
-        private DateTime oldTime = DateTime.Now;
+        private DateTime lastColorGridRefreshTime = DateTime.Now;
         private double[] dblRBW = new double[DongleParameter.VSA2017.FFTCaculationPoints];
         private double[] dblRawData = new double[DongleParameter.VSA2017.PointsMaxValue];
         private double[] dblAverageData = new double[DongleParameter.VSA2017.PointsMaxValue];
